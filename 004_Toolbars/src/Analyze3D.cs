@@ -1,0 +1,101 @@
+using System;
+using System.Runtime.InteropServices;
+
+using ESRI.ArcGIS.ADF.BaseClasses;
+using ESRI.ArcGIS.ADF.CATIDs;
+using ESRI.ArcGIS.Framework;
+using ESRI.ArcGIS.ArcMapUI;
+using UtilCS;
+
+namespace Toolbars
+{
+    /// <summary>
+    /// Command that works in ArcMap/Map/PageLayout
+    /// </summary>
+    [Guid("007585d6-1454-4114-a36b-e8229868493d")]
+    [ClassInterface(ClassInterfaceType.None)]
+    [ProgId("Toolbars.Analyze3D")]
+    public sealed class Analyze3D : BaseCommand
+    {
+        #region COM Registration Function(s)
+        [ComRegisterFunction()]
+        [ComVisible(false)]
+        static void RegisterFunction(Type registerType)
+        {
+            // Required for ArcGIS Component Category Registrar support
+            ArcGISCategoryRegistration(registerType);
+        }
+
+        [ComUnregisterFunction()]
+        [ComVisible(false)]
+        static void UnregisterFunction(Type registerType)
+        {
+            // Required for ArcGIS Component Category Registrar support
+            ArcGISCategoryUnregistration(registerType);
+        }
+
+        private static void ArcGISCategoryRegistration(Type registerType)
+        {
+            string regKey = string.Format("HKEY_CLASSES_ROOT\\CLSID\\{{{0}}}", registerType.GUID);
+            MxCommands.Register(regKey);
+
+        }
+        private static void ArcGISCategoryUnregistration(Type registerType)
+        {
+            string regKey = string.Format("HKEY_CLASSES_ROOT\\CLSID\\{{{0}}}", registerType.GUID);
+            MxCommands.Unregister(regKey);
+
+        }
+        #endregion
+        private IApplication m_application;
+        
+        public Analyze3D()
+        {
+            m_category = "Cyvelio"; //localizable text
+            m_caption = "Analyze SEG-Y 3D File";  //localizable text
+            m_message = "Analyze SEG-Y 3D File";  //localizable text
+            m_toolTip = "Analyze SEG-Y 3D File";  //localizable text
+            m_name = "Cyvelio.AnalyzeSEG-Y3D";   //unique id, non-localizable (e.g. "MyCategory_MyCommand")
+            // No icon, so the caption identifies the command.
+            m_bitmap = null;
+        }
+
+        /// <summary>
+        /// The native library must be findable on the DLL search path. Otherwise the first click
+        /// throws DllNotFoundException, which this class does not catch.
+        /// </summary>
+        [DllImport("CppLibrary.dll")]
+        private static extern void segy3D();
+
+        /// <summary>
+        /// Disabled unless the Cyvelio licence is in use; the hook is not consulted.
+        /// </summary>
+        public override bool Enabled
+        {
+            get { return Util.isUsingCyvelioLicense(); }
+        }
+        /// <summary>
+        /// Occurs when this command is created
+        /// </summary>
+        /// <param name="hook">Instance of the application</param>
+        public override void OnCreate(object hook)
+        {
+            
+            // A null hook leaves m_application unset; OnClick does not use it.
+            if (hook == null)
+                return;
+
+            m_application = hook as IApplication;
+        }
+
+        /// <summary>
+        /// Occurs when this command is clicked
+        /// </summary>
+        public override void OnClick()
+        {
+			// Calls into the native library on the UI thread, so ArcMap is blocked until it
+			// returns.
+			segy3D();
+		}
+    }
+}
