@@ -76,7 +76,7 @@ namespace UtilCS
         {
             // Creates AppRef through its CLSID, which gives the running ArcMap application rather
             // than a new instance.
-            System.Type typeFromCLSID = System.Type.GetTypeFromCLSID(typeof(AppRefClass).GUID);
+            System.Type typeFromCLSID = typeof(AppRefClass);
             object obj2 = System.Activator.CreateInstance(typeFromCLSID);
             return (obj2 as IApplication);
         }
@@ -137,8 +137,7 @@ namespace UtilCS
                 return null;
             }
 
-            System.Type typeFromProgID = System.Type.GetTypeFromProgID(progID);
-            return (IWorkspaceFactory)System.Activator.CreateInstance(typeFromProgID);
+            return (IWorkspaceFactory)Microsoft.VisualBasic.Interaction.CreateObject(progID);
         }
 
         /// <summary>
@@ -161,8 +160,7 @@ namespace UtilCS
                 factoryProgID = "esriDataSourcesRaster.RasterWorkspaceFactory";
             }
 
-            System.Type typeFromProgID = System.Type.GetTypeFromProgID(factoryProgID);
-            return (IWorkspaceFactory)System.Activator.CreateInstance(typeFromProgID);
+            return (IWorkspaceFactory)Microsoft.VisualBasic.Interaction.CreateObject(factoryProgID);
         }
 
         public static void write<T>(IVariantStream Stream, T t, string name)
@@ -190,14 +188,12 @@ namespace UtilCS
 
         public static IWorkspaceFactory gdbWorkspaceFactory()
         {
-            System.Type typeFromProgID = System.Type.GetTypeFromProgID("esriDataSourcesGDB.FileGDBWorkspaceFactory");
-            return (IWorkspaceFactory)System.Activator.CreateInstance(typeFromProgID);
+            return (IWorkspaceFactory)Microsoft.VisualBasic.Interaction.CreateObject("esriDataSourcesGDB.FileGDBWorkspaceFactory");
         }
 
         public static IWorkspaceFactory rasterWorkspaceFactory()
         {
-            System.Type typeFromProgID = System.Type.GetTypeFromProgID("esriDataSourcesRaster.RasterWorkspaceFactory");
-            return (IWorkspaceFactory)System.Activator.CreateInstance(typeFromProgID);
+            return (IWorkspaceFactory)Microsoft.VisualBasic.Interaction.CreateObject("esriDataSourcesRaster.RasterWorkspaceFactory");
         }
 
         /// <summary>

@@ -24,7 +24,7 @@ namespace Toolbars
         /// </summary>
         public static IApplication appRef()
         {
-            return Activator.CreateInstance(Type.GetTypeFromCLSID(typeof(AppRefClass).GUID)) as IApplication;
+            return Activator.CreateInstance(typeof(AppRefClass)) as IApplication;
         }
 
         /// <summary>
@@ -69,15 +69,13 @@ namespace Toolbars
         {
             // Created by ProgID, so the file geodatabase data source library only has to be
             // registered at run time.
-            Type t = Type.GetTypeFromProgID("esriDataSourcesGDB.FileGDBWorkspaceFactory");
-            IWorkspaceFactory factory = (IWorkspaceFactory)Activator.CreateInstance(t);
+            IWorkspaceFactory factory = (IWorkspaceFactory)Microsoft.VisualBasic.Interaction.CreateObject("esriDataSourcesGDB.FileGDBWorkspaceFactory");
             return factory;
         }
 
         public static IWorkspaceFactory rasterWorkspaceFactory()
         {
-            Type t = Type.GetTypeFromProgID("esriDataSourcesRaster.RasterWorkspaceFactory");
-            IWorkspaceFactory factory = (IWorkspaceFactory)Activator.CreateInstance(t);
+            IWorkspaceFactory factory = (IWorkspaceFactory)Microsoft.VisualBasic.Interaction.CreateObject("esriDataSourcesRaster.RasterWorkspaceFactory");
             return factory;
         }
 

@@ -84,8 +84,8 @@ namespace ToolbarProxy
       {
         // Both the caller's stream and the helper are released here, so pStm must not be used
         // after Load or Save returns.
-        Marshal.FinalReleaseComObject(pStm);
-        Marshal.FinalReleaseComObject(vsio);
+        if (Marshal.IsComObject(pStm)) Marshal.FinalReleaseComObject(pStm);
+        if (Marshal.IsComObject(vsio)) Marshal.FinalReleaseComObject(vsio);
       }
       
       Logger.log("version", version);
@@ -112,8 +112,8 @@ namespace ToolbarProxy
       }
       finally
       {
-        Marshal.FinalReleaseComObject(pStm);
-        Marshal.FinalReleaseComObject(vsio);
+        if (Marshal.IsComObject(pStm)) Marshal.FinalReleaseComObject(pStm);
+        if (Marshal.IsComObject(vsio)) Marshal.FinalReleaseComObject(vsio);
       }
     }
   }

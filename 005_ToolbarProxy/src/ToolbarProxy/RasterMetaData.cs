@@ -163,8 +163,8 @@ namespace ToolbarProxy
       }
       finally
       {
-        Marshal.FinalReleaseComObject(pStm);
-        Marshal.FinalReleaseComObject(vsio);
+        if (Marshal.IsComObject(pStm)) Marshal.FinalReleaseComObject(pStm);
+        if (Marshal.IsComObject(vsio)) Marshal.FinalReleaseComObject(vsio);
       }
       
       Logger.log("version", version);
@@ -199,8 +199,8 @@ namespace ToolbarProxy
       }
       finally
       {
-        Marshal.FinalReleaseComObject(pStm);
-        Marshal.FinalReleaseComObject(vsio);
+        if (Marshal.IsComObject(pStm)) Marshal.FinalReleaseComObject(pStm);
+        if (Marshal.IsComObject(vsio)) Marshal.FinalReleaseComObject(vsio);
       }
     }
   }

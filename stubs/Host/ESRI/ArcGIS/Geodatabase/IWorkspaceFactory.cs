@@ -10,7 +10,6 @@ namespace ESRI.ArcGIS.Geodatabase
     /// its slot in the full interface.
     /// </summary>
     [ComImport, InterfaceType(ComInterfaceType.InterfaceIsIUnknown), Guid("F173FC16-D63A-11D1-AA81-00C04FA33A15")]
-    [TypeIdentifier]
     public interface IWorkspaceFactory
     {
         /// <summary>
@@ -22,6 +21,8 @@ namespace ESRI.ArcGIS.Geodatabase
         [MethodImpl(MethodImplOptions.InternalCall)]
         [return: MarshalAs(UnmanagedType.Interface)]
         IWorkspace OpenFromFile([In][MarshalAs(UnmanagedType.BStr)] string fileName, [In] int hWnd);
+        [MethodImpl(MethodImplOptions.InternalCall)]
+        bool IsWorkspace([In][MarshalAs(UnmanagedType.BStr)] string fileName);
         [DispId(1610678281)]
         esriWorkspaceType WorkspaceType { [MethodImpl(MethodImplOptions.InternalCall)] get; }
     }

@@ -17,7 +17,6 @@ namespace stdole
     [Guid("BEF6E003-A874-101A-8BBA-00AA00300CAB")]
     [DefaultMember("Name")]
     [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
-    [TypeIdentifier]
     public interface IFontDisp
     {
         /// <summary>

@@ -8,7 +8,6 @@ namespace ESRI.ArcGIS.Carto
     /// Embedded interop type; the Guid must match the COM interface exactly, and member order fixes
     /// the vtable slots, so never reorder or insert members.
     /// </summary>
-    [TypeIdentifier]
     [Guid("BB6A78CA-9C28-4F75-899F-DFF65174082C")]
     [ComImport]
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
@@ -20,5 +19,8 @@ namespace ESRI.ArcGIS.Carto
         void AddExtension([MarshalAs(UnmanagedType.IUnknown), In] object ext);
         [MethodImpl(MethodImplOptions.InternalCall)]
         void RemoveExtension([In] int Index);
+        [MethodImpl(MethodImplOptions.InternalCall)]
+        [return: MarshalAs(UnmanagedType.IUnknown)]
+        object get_Extension([In] int Index);
     }
 }

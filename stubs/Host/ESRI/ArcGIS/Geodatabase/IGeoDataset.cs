@@ -12,7 +12,6 @@ namespace ESRI.ArcGIS.Geodatabase
     /// their native order.
     /// </summary>
     [ComImport, Guid("34C20004-4D3C-11D0-92D8-00805F7C28B0"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
-    [TypeIdentifier]
     public interface IGeoDataset
     {
         [DispId(1610678272)]

@@ -9,7 +9,6 @@ namespace ESRI.ArcGIS.esriSystem
    /// </summary>
    [Guid("33848E02-983B-11D1-8463-0000F875B9C6"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
    [ComImport]
-   [TypeIdentifier]
    public interface ISet
    {
       [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]

@@ -9,7 +9,6 @@ namespace LandeRex
    /// </summary>
    [ComImport]
    [Guid("809E35D7-C7AB-4936-A026-18E082868B49")]
-   [TypeIdentifier]
    public interface ICyvelio3DExtension
    {
       /// <summary>

@@ -4,11 +4,9 @@ using System.Runtime.InteropServices;
 namespace ESRI.ArcGIS.Geodatabase
 {
     /// <summary>
-    /// The TypeIdentifier scope and name let this enum unify with the same enum from other interop
-    /// assemblies.
+    /// The host's workspace kinds, as the parts store them in saved layers.
     /// </summary>
     [Guid("05597973-048F-11D2-AA97-00C04FA33A15")]
-    [TypeIdentifier("0475BDB1-E5B2-4CA2-9127-B4B1683E70C2", "ESRI.ArcGIS.Geodatabase.esriWorkspaceType")]
     public enum esriWorkspaceType
     {
         /// <summary>

@@ -12,18 +12,14 @@ namespace ESRI.ArcGIS.Geodatabase
     /// adding or moving one shifts every later slot.
     /// </summary>
     [ComImport, Guid("D4803EE9-79F4-11D0-97FC-0080C7F79481"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
-    [TypeIdentifier]
     public interface IFeature : IObject
     {
-        [IndexerName("Value")]
-        [DispId(1610678272)]
-        object this[[In] int Index]
-        {
-            // Field values cross as VARIANT, so a boxed .NET primitive, string or null maps to a
-            // variant value.
-            [MethodImpl(MethodImplOptions.InternalCall)] [return: MarshalAs(UnmanagedType.Struct)] get;
-            [MethodImpl(MethodImplOptions.InternalCall)] [param: In] [param: MarshalAs(UnmanagedType.Struct)] set;
-        }
+        // Field values cross as VARIANT, so a boxed .NET primitive, string or null maps to a
+        // variant value. The indexed form feature.Value[i] is HostIndexing's.
+        [MethodImpl(MethodImplOptions.InternalCall)] [return: MarshalAs(UnmanagedType.Struct)]
+        object get_Value([In] int Index);
+        [MethodImpl(MethodImplOptions.InternalCall)]
+        void set_Value([In] int Index, [In] [MarshalAs(UnmanagedType.Struct)] object Value);
 
         [DispId(1610874881)]
         IGeometry Shape

@@ -1,0 +1,53 @@
+// Stand-in for the host's catalog and its dialog (ESRI.ArcGIS.Catalog, CatalogUI): the dialog
+// hands back the dataset that the host queued as the user's pick, and reports a cancel when
+// nothing is queued.
+using System.Collections.Generic;
+using ESRI.ArcGIS.Geodatabase;
+
+namespace ESRI.ArcGIS.Catalog
+{
+    public interface IGxObject { string Name { get; } }
+    public interface IGxDataset : IGxObject { IDataset Dataset { get; } }
+    public interface IEnumGxObject { IGxObject Next(); void Reset(); }
+    public interface IGxObjectFilter { }
+    public class GxFilterRasterDatasetsClass : IGxObjectFilter { }
+
+    public class GxDatasetClass : IGxDataset
+    {
+        public GxDatasetClass(IDataset ds) { Dataset = ds; }
+        public IDataset Dataset { get; }
+        public string Name { get { return Dataset.Name; } }
+    }
+
+    class EnumGxObject : IEnumGxObject
+    {
+        readonly List<IGxObject> m_items; int m_next;
+        public EnumGxObject(List<IGxObject> items) { m_items = items; }
+        public IGxObject Next() { return m_next < m_items.Count ? m_items[m_next++] : null; }
+        public void Reset() { m_next = 0; }
+    }
+}
+
+namespace ESRI.ArcGIS.CatalogUI
+{
+    using ESRI.ArcGIS.Catalog;
+
+    public class GxDialog
+    {
+        static readonly Queue<IDataset> s_picks = new Queue<IDataset>();
+
+        /// <summary>The host queues what the user will pick in the next dialog.</summary>
+        public static void QueuePick(IDataset ds) { s_picks.Enqueue(ds); }
+
+        public bool AllowMultiSelect { get; set; }
+        public string Title { get; set; }
+        public IGxObjectFilter ObjectFilter { get; set; }
+
+        public bool DoModalOpen(int parentWindow, out IEnumGxObject Selection)
+        {
+            if (s_picks.Count == 0) { Selection = null; return false; }
+            Selection = new EnumGxObject(new List<IGxObject> { new GxDatasetClass(s_picks.Dequeue()) });
+            return true;
+        }
+    }
+}
