@@ -15,12 +15,6 @@ using UtilCS;
 
 namespace Toolbars
 {
-    /// <summary>
-    /// Command that works in ArcMap/Map/PageLayout
-    /// </summary>
-    [Guid("349fadac-4d2e-4f62-bb63-78a8369dc5bd")]
-    [ClassInterface(ClassInterfaceType.None)]
-    [ProgId("Toolbars.ColorRampCombo")]
     public class MyBitmap
     {
         /// <summary>
@@ -43,6 +37,12 @@ namespace Toolbars
         }
     }
 
+    /// <summary>
+    /// Command that works in ArcMap/Map/PageLayout
+    /// </summary>
+    [Guid("349fadac-4d2e-4f62-bb63-78a8369dc5bd")]
+    [ClassInterface(ClassInterfaceType.None)]
+    [ProgId("Toolbars.ColorRampCombo")]
     public sealed class ColorRampCombo : BaseCommand, IToolControl
     {
         #region COM Registration Function(s)

@@ -91,8 +91,6 @@ namespace Toolbars {
         }
 
         #region events
-        public delegate void SetSlicesDelegate(double min, double max, double step, string prefix);
-        public delegate void SetSliceDelegate(double sliceNr);
         public event SetSlicesDelegate SetSlices;
         public event SetSliceDelegate SetSlice;
 
@@ -244,7 +242,7 @@ namespace Toolbars {
         {
             Logger.log("STControllerMx.redraw(IEnvelope)");
             Util.appRef();
-            (Util.map() as IActiveView).ScreenDisplay.Invalidate(extent, true, (short)esriScreenCache.esriAllScreenCaches);
+            (Util.map() as IActiveView).ScreenDisplay.Invalidate(extent, true, (short)ESRI.ArcGIS.Display.esriScreenCache.esriAllScreenCaches);
         }
 
         public void redrawMap()
@@ -512,7 +510,7 @@ namespace Toolbars {
             ILLayer.YC = YC;
             ILLayer.AreaOfInterest = AreaOfInterest;
             ILLayer.Name = "Inline";
-            ILLayer.SliceType = SliceLayer.SliceTypeE.InlineSlice;
+            ILLayer.SliceType = SliceLayer.SliceTypeE.INLINE;
             ILLayer.calculateNormal();
             ILLayer.Position = 0.5;
             ILLayer.Visible = true;
@@ -561,7 +559,7 @@ namespace Toolbars {
             CLLayer.YC = YC;
             CLLayer.AreaOfInterest = AreaOfInterest;
             CLLayer.Name = "Crossline";
-            CLLayer.SliceType = SliceLayer.SliceTypeE.CrosslineSlice;
+            CLLayer.SliceType = SliceLayer.SliceTypeE.CROSSLINE;
             CLLayer.calculateNormal();
             CLLayer.Position = 0.5;
             CLLayer.Visible = true;
@@ -585,7 +583,7 @@ namespace Toolbars {
             TSLayer.YC = YC;
             TSLayer.AreaOfInterest = AreaOfInterest;
             TSLayer.Name = "Timeslice";
-            TSLayer.SliceType = SliceLayer.SliceTypeE.TimeSlice;
+            TSLayer.SliceType = SliceLayer.SliceTypeE.TIMESLICE;
             // The time slice does not call calculateNormal. Mouse dragging is never started for
             // time slices, and that drag code is the only code here that reads normal.
             TSLayer.Position = 0.5;
@@ -812,7 +810,7 @@ namespace Toolbars {
                 if (ActiveLayer is SliceLayer) {
                     // Time slices are never dragged in the map; only inline and crossline slices
                     // start a drag.
-                    if ((ActiveLayer as SliceLayer).SliceType != SliceLayer.SliceTypeE.TimeSlice) {
+                    if ((ActiveLayer as SliceLayer).SliceType != SliceLayer.SliceTypeE.TIMESLICE) {
                         isMovingSlice = true;
                         IsMovingSliceInMap = true;
                     }

@@ -37,6 +37,7 @@ namespace Toolbars {
         /// Deactivate clears it.
         /// </summary>
         private ILayer m_targetLayer;
+        private IActiveView m_activeView;
 
         ///<summary>manage page registration in ArcMap [DO NOT REMOVE]</summary>
 

@@ -72,6 +72,7 @@ namespace Toolbars {
         /// The raster layer being edited; it is set in SetObjects and cleared in Deactivate.
         /// </summary>
         IRasterLayer m_targetLayer;
+        IActiveView m_activeView;
         /// <summary>
         /// Runs parallel to elevationRasterCombo without its blank first item, so combo index i
         /// pairs with m_workspaces[i - 1].

@@ -9,7 +9,7 @@ namespace ToolbarProxy
   /// Persisted feature class settings; the stream layout is version, visible, showLabels, then
   /// verticalDomain (version 2 onward).
   /// </summary>
-  public class FeatureClassMetaData: IFeatureClassMetaData
+  public class FeatureClassMetaData: IFeatureClassMetaData, IPersistStream
   {
     private int currentVersion = 2;
     private bool visible = false;

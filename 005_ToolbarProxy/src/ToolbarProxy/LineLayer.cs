@@ -13,7 +13,7 @@ namespace ToolbarProxy
   [GuidAttribute("881402de-a959-409e-88d4-e8bef2477967")]
   [ClassInterface(ClassInterfaceType.None)]
   [ProgId("ToolbarProxy.LineLayer")]
-  public class LineLayer : SeismicLayer, ILineLayer
+  public class LineLayer : SeismicLayer, ILineLayer, ILayer, IGeoDataset, IPersistVariant, ILayerExtensions
   {
     private IEnvelope areaOfInterest = null;
     private ISpatialReference spatialReference = null;

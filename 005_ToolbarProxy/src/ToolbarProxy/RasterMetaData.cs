@@ -10,7 +10,7 @@ namespace ToolbarProxy
   /// Elevation raster settings; version 1 stored a file path, version 2 onward stores the workspace
   /// itself, and version 3 adds verticalDomain.
   /// </summary>
-  public class RasterMetaData : IRasterMetaData
+  public class RasterMetaData : IRasterMetaData, IPersistStream
   {
     private int currentVersion = 3;
 

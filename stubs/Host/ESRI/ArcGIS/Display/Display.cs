@@ -14,7 +14,7 @@ namespace ESRI.ArcGIS.Display
     public enum esriSimpleMarkerStyle { esriSMSCircle = 0, esriSMSSquare = 1, esriSMSCross = 2, esriSMSX = 3, esriSMSDiamond = 4 }
     public enum esriTextVerticalAlignment { esriTVATop = 0, esriTVACenter = 1, esriTVABaseline = 2, esriTVABottom = 3 }
 
-    public interface IColor { int RGB { get; } }
+    public interface IColor { int RGB { get; set; } }
     public interface IRgbColor : IColor { int Red { get; set; } int Green { get; set; } int Blue { get; set; } }
 
     public class RgbColorClass : IRgbColor
@@ -22,7 +22,11 @@ namespace ESRI.ArcGIS.Display
         public int Red { get; set; }
         public int Green { get; set; }
         public int Blue { get; set; }
-        public int RGB { get { return Red | Green << 8 | Blue << 16; } }
+        public int RGB
+        {
+            get { return Red | Green << 8 | Blue << 16; }
+            set { Red = value & 0xFF; Green = value >> 8 & 0xFF; Blue = value >> 16 & 0xFF; }
+        }
     }
 
     public interface ISymbol { }
