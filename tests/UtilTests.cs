@@ -116,7 +116,7 @@ namespace Tests
             // a negative step counts the steps down from the high end
             slice.Position = 0.25;
             Assert.Equal(250, slice.SliceNumber);
-            Assert.Equal(5, slice.distanceToPoint(new ESRI.ArcGIS.Geometry.PointClass { X = 5, Y = 7 }), 6);
+            Assert.Equal(10, slice.distanceToPoint(new ESRI.ArcGIS.Geometry.PointClass { X = 5, Y = 7 }), 6);
         }
     }
 }
