@@ -74,8 +74,8 @@ namespace UtilCS
 
         public static IApplication appRef()
         {
-            // Creates AppRef through its CLSID, which gives the running ArcMap application rather
-            // than a new instance.
+            // Creates AppRef, which gives the running ArcMap application rather than a new
+            // instance.
             System.Type typeFromCLSID = typeof(AppRefClass);
             object obj2 = System.Activator.CreateInstance(typeFromCLSID);
             return (obj2 as IApplication);

@@ -2,7 +2,6 @@ using System;
 using System.Runtime.InteropServices;
 using System.Diagnostics;
 using ESRI.ArcGIS.ADF.BaseClasses;
-using ESRI.ArcGIS.ADF.CATIDs;
 using ESRI.ArcGIS.Framework;
 using ESRI.ArcGIS.ArcMapUI;
 
@@ -25,33 +24,15 @@ namespace Toolbars
         [ComVisible(false)]
         static void RegisterFunction(Type registerType)
         {
-            // Required for ArcGIS Component Category Registrar support
-            ArcGISCategoryRegistration(registerType);
+            UtilCS.ArcGISCategory.Registration(registerType);
         }
 
         [ComUnregisterFunction()]
         [ComVisible(false)]
         static void UnregisterFunction(Type registerType)
         {
-            // Required for ArcGIS Component Category Registrar support
-            ArcGISCategoryUnregistration(registerType);
+            UtilCS.ArcGISCategory.Unregistration(registerType);
         }
-
-        #region ArcGIS Component Category Registrar generated code
-        private static void ArcGISCategoryRegistration(Type registerType)
-        {
-            string regKey = string.Format("HKEY_CLASSES_ROOT\\CLSID\\{{{0}}}", registerType.GUID);
-            MxCommands.Register(regKey);
-
-        }
-        private static void ArcGISCategoryUnregistration(Type registerType)
-        {
-            string regKey = string.Format("HKEY_CLASSES_ROOT\\CLSID\\{{{0}}}", registerType.GUID);
-            MxCommands.Unregister(regKey);
-
-        }
-
-        #endregion
         #endregion
 
         public ReverseColorRamp()

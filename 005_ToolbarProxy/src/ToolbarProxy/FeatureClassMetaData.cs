@@ -82,8 +82,8 @@ namespace ToolbarProxy
       }
       finally
       {
-        // Both the caller's stream and the helper are released here, so pStm must not be used
-        // after Load or Save returns.
+        // Both the caller's stream and the helper are released here when they are COM objects, so
+        // pStm must not be used after Load or Save returns.
         if (Marshal.IsComObject(pStm)) Marshal.FinalReleaseComObject(pStm);
         if (Marshal.IsComObject(vsio)) Marshal.FinalReleaseComObject(vsio);
       }
