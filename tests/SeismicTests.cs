@@ -51,9 +51,10 @@ namespace Tests
 
             var line = (LineLayer)s.layer("Line1");
             Assert.Same(line, STController.Instance.ActiveLayer);
+            // cells -8..5: the longer negative side is cut to the shorter one, and to the SampleMax field
             Assert.True(line.ZeroCenterColorRamp);
-            Assert.Equal(-line.SampleMaxEffective, line.SampleMinEffective);
-            Assert.InRange(line.SampleMaxEffective, 0.1, 5);
+            Assert.Equal(-5, line.SampleMinEffective, 6);
+            Assert.Equal(5, line.SampleMaxEffective, 6);
         }
 
         [Fact]
