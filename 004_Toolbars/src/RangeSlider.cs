@@ -24,7 +24,6 @@ namespace Toolbars
             DoubleBuffered = true;
         }
 
-        public double Low { get { return nmin_; } }
         public double High { get { return nmax_; } }
 
         public void setRangeSliderPositions(double nmin, double nmax)

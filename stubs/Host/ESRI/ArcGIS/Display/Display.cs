@@ -143,10 +143,9 @@ namespace ESRI.ArcGIS.Display
         public IDisplayTransformation DisplayTransformation { get { return Transformation; } }
         public int hDC { get { return 1; } }
         public event Action<IEnvelope> Invalidated;
-        public bool IsDrawing { get; private set; }
 
-        public void StartDrawing(int hDC, short cacheID) { IsDrawing = true; }
-        public void FinishDrawing() { IsDrawing = false; }
+        public void StartDrawing(int hDC, short cacheID) { }
+        public void FinishDrawing() { }
         public void SetSymbol(ISymbol sym) { m_symbol = sym; }
         public void Invalidate(IEnvelope rect, bool erase, short cacheIndex) { Invalidated?.Invoke(rect); }
 

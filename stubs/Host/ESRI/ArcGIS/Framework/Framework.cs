@@ -130,9 +130,8 @@ namespace ESRI.ArcGIS.ArcMapUI
         public string Title { get; set; } = "Untitled";
         public string Folder { get; set; } = Environment.CurrentDirectory;
         public bool RelativePaths { get; set; }
-        public int UpdateContentsCount { get; private set; }
         public event Action ContentsUpdated;
-        public void UpdateContents() { UpdateContentsCount++; ContentsUpdated?.Invoke(); }
+        public void UpdateContents() { ContentsUpdated?.Invoke(); }
 
         public event IDocumentEvents_OpenDocumentEventHandler OpenDocument;
         public event IDocumentEvents_NewDocumentEventHandler NewDocument;

@@ -36,7 +36,6 @@ namespace ESRI.ArcGIS.Geometry
         ISpatialReference SpatialReference { get; set; }
         bool IsEmpty { get; }
         IEnvelope Envelope { get; }
-        void SetEmpty();
     }
 
     public interface IZAware { bool ZAware { get; set; } }
@@ -52,7 +51,6 @@ namespace ESRI.ArcGIS.Geometry
     public interface IProximityOperator
     {
         double ReturnDistance(IGeometry other);
-        IPoint ReturnNearestPoint(IPoint p, esriSegmentExtension extension);
     }
 
     public interface IEnvelope : IGeometry
@@ -104,7 +102,6 @@ namespace ESRI.ArcGIS.Geometry
         public bool ZAware { get; set; }
         public abstract IEnumerable<PointClass> AllPoints { get; }
         public virtual bool IsEmpty { get { return !AllPoints.Any(); } }
-        public abstract void SetEmpty();
         public IEnvelope Envelope
         {
             get
@@ -128,9 +125,7 @@ namespace ESRI.ArcGIS.Geometry
         public void PutCoords(double X, double Y) { this.X = X; this.Y = Y; }
         public override esriGeometryType GeometryType { get { return esriGeometryType.esriGeometryPoint; } }
         public override IEnumerable<PointClass> AllPoints { get { if (!m_empty) yield return this; } }
-        public override void SetEmpty() { m_empty = true; }
         public double ReturnDistance(IGeometry other) { return Proximity.distance(this, other); }
-        public IPoint ReturnNearestPoint(IPoint p, esriSegmentExtension extension) { return this; }
     }
 
     /// <summary>A run of points: a path of a polyline or a ring of a polygon.</summary>
@@ -142,7 +137,6 @@ namespace ESRI.ArcGIS.Geometry
         internal PathClass(esriGeometryType type) { m_type = type; }
         public override esriGeometryType GeometryType { get { return m_type; } }
         public override IEnumerable<PointClass> AllPoints { get { return m_points; } }
-        public override void SetEmpty() { m_points.Clear(); }
         public int PointCount { get { return m_points.Count; } }
         public IPoint get_Point(int i) { return m_points[i]; }
         public void AddPoint(IPoint inPoint, object before = null, object after = null)
@@ -158,12 +152,6 @@ namespace ESRI.ArcGIS.Geometry
             Proximity.query(new[] { m_points }, inPoint, asRatio, outPoint, ref distanceAlongCurve, ref distanceFromCurve, ref bRightSide);
         }
         public double ReturnDistance(IGeometry other) { return Proximity.distance(this, other); }
-        public IPoint ReturnNearestPoint(IPoint p, esriSegmentExtension extension)
-        {
-            var o = new PointClass(); double a = 0, d = 0; bool r = false;
-            QueryPointAndDistance(extension, p, false, o, ref a, ref d, ref r);
-            return o;
-        }
     }
 
     /// <summary>Polylines and polygons: parts (paths or rings) of points.</summary>
@@ -172,7 +160,6 @@ namespace ESRI.ArcGIS.Geometry
         internal readonly List<PathClass> m_parts = new List<PathClass>();
         protected abstract esriGeometryType PartType { get; }
         public override IEnumerable<PointClass> AllPoints { get { return m_parts.SelectMany(p => p.m_points); } }
-        public override void SetEmpty() { m_parts.Clear(); }
         public int PointCount { get { return m_parts.Sum(p => p.PointCount); } }
         public IPoint get_Point(int i) { return AllPoints.ElementAt(i); }
         public void AddPoint(IPoint inPoint, object before = null, object after = null)
@@ -198,12 +185,6 @@ namespace ESRI.ArcGIS.Geometry
             Proximity.query(m_parts.Select(p => p.m_points), inPoint, asRatio, outPoint, ref distanceAlongCurve, ref distanceFromCurve, ref bRightSide);
         }
         public double ReturnDistance(IGeometry other) { return Proximity.distance(this, other); }
-        public IPoint ReturnNearestPoint(IPoint p, esriSegmentExtension extension)
-        {
-            var o = new PointClass(); double a = 0, d = 0; bool r = false;
-            QueryPointAndDistance(extension, p, false, o, ref a, ref d, ref r);
-            return o;
-        }
     }
 
     public class PolylineClass : MultipartBase, IPolyline
@@ -239,7 +220,6 @@ namespace ESRI.ArcGIS.Geometry
                 yield return new PointClass { X = XMax, Y = YMax };
             }
         }
-        public override void SetEmpty() { m_empty = true; }
         public void PutCoords(double XMin, double YMin, double XMax, double YMax)
         {
             this.XMin = XMin; this.YMin = YMin; this.XMax = XMax; this.YMax = YMax;
