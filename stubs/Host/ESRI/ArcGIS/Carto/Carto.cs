@@ -156,13 +156,10 @@ namespace ESRI.ArcGIS.Carto
     }
 
     /// <summary>The features the user selected, read once through IEnumFeature.</summary>
-    public class FeatureSelection : ISelection, IEnumFeature, IEnumFeatureSetup
+    public class FeatureSelection : ListCursor<IFeature>, ISelection, IEnumFeature, IEnumFeatureSetup
     {
-        internal readonly List<IFeature> m_features = new List<IFeature>();
-        int m_next;
+        public FeatureSelection(IEnumerable<IFeature> features) : base(features) { }
         public bool AllFields { get; set; }
-        public IFeature Next() { return m_next < m_features.Count ? m_features[m_next++] : null; }
-        public void Reset() { m_next = 0; }
     }
 
     public class MapClass : IMap, IActiveView, IActiveViewEvents_Event
@@ -196,12 +193,7 @@ namespace ESRI.ArcGIS.Carto
         /// <summary>A new enumeration of the selected features each time, as the host hands out.</summary>
         public ISelection FeatureSelection
         {
-            get
-            {
-                var sel = new FeatureSelection();
-                sel.m_features.AddRange(m_selection);
-                return sel;
-            }
+            get { return new FeatureSelection(m_selection); }
         }
 
         public void SelectFeature(ILayer Layer, IFeature Feature) { m_selection.Add(Feature); }

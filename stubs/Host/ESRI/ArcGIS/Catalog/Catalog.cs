@@ -2,6 +2,7 @@
 // hands back the dataset that the host queued as the user's pick, and reports a cancel when
 // nothing is queued.
 using System.Collections.Generic;
+using ESRI.ArcGIS.esriSystem;
 using ESRI.ArcGIS.Geodatabase;
 
 namespace ESRI.ArcGIS.Catalog
@@ -19,12 +20,9 @@ namespace ESRI.ArcGIS.Catalog
         public string Name { get { return Dataset.Name; } }
     }
 
-    class EnumGxObject : IEnumGxObject
+    class EnumGxObject : ListCursor<IGxObject>, IEnumGxObject
     {
-        readonly List<IGxObject> m_items; int m_next;
-        public EnumGxObject(List<IGxObject> items) { m_items = items; }
-        public IGxObject Next() { return m_next < m_items.Count ? m_items[m_next++] : null; }
-        public void Reset() { m_next = 0; }
+        public EnumGxObject(IEnumerable<IGxObject> items) : base(items) { }
     }
 }
 

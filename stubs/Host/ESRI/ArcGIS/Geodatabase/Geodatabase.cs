@@ -65,12 +65,9 @@ namespace ESRI.ArcGIS.Geodatabase
         public esriDatasetType Type { get; set; }
     }
 
-    class EnumDatasetName : IEnumDatasetName
+    class EnumDatasetName : ListCursor<IDatasetName>, IEnumDatasetName
     {
-        readonly List<IDatasetName> m_names; int m_next;
-        public EnumDatasetName(List<IDatasetName> names) { m_names = names; }
-        public IDatasetName Next() { return m_next < m_names.Count ? m_names[m_next++] : null; }
-        public void Reset() { m_next = 0; }
+        public EnumDatasetName(IEnumerable<IDatasetName> names) : base(names) { }
     }
 
     /// <summary>A folder of .csv feature classes and .asc rasters.</summary>

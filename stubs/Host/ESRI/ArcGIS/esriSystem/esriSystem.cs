@@ -53,13 +53,20 @@ namespace ESRI.ArcGIS.esriSystem
         }
     }
 
-    public class SetClass : ISet
+    /// <summary>The host's enumerations: items in order, Next gives null past the last, Reset starts again.</summary>
+    public class ListCursor<T> where T : class
     {
-        readonly List<object> m_items = new List<object>();
+        protected readonly List<T> m_items = new List<T>();
         int m_next;
-        public void Add(object unk) { m_items.Add(unk); }
-        public object Next() { return m_next < m_items.Count ? m_items[m_next++] : null; }
+        public ListCursor() { }
+        public ListCursor(IEnumerable<T> items) { m_items.AddRange(items); }
+        public T Next() { return m_next < m_items.Count ? m_items[m_next++] : null; }
         public void Reset() { m_next = 0; }
+    }
+
+    public class SetClass : ListCursor<object>, ISet
+    {
+        public void Add(object unk) { m_items.Add(unk); }
         public int Count { get { return m_items.Count; } }
     }
 
