@@ -212,7 +212,7 @@ namespace Example
             if (!m_objects.TryGetValue(progId, out o))
             {
                 o = m_objects[progId] = Interaction.CreateObject(progId);
-                if (o is IComboBox) hook = new ComboBoxHookClass(m_app);
+                if (o is IComboBox) hook = new ComboBoxHookClass(m_app, (IComboBox)o);
                 if (o is ICommand) ((ICommand)o).OnCreate(hook ?? (object)m_app);
             }
             if (o is BaseMenu)
@@ -270,7 +270,7 @@ namespace Example
             {
                 if (syncing || box.SelectedIndex < 0) return;
                 int cookie = hook.Items[box.SelectedIndex].Key;
-                run(() => { hook.Select(cookie); cb.OnSelChange(cookie); });
+                run(() => hook.Select(cookie));
             };
             box.KeyDown += (s, e) => { if (e.KeyCode == Keys.Enter) run(cb.OnEnter); };
             box.TextUpdate += (s, e) => run(() => cb.OnEditChange(box.Text));

@@ -82,15 +82,17 @@ namespace Tests
             var inline = (SliceLayer)STController.Instance.ActiveLayer;
             var combo = s.item<SliceCombo>("Toolbars.SliceCombo");
 
-            int cookie = s.SliceHook.Items.First(p => p.Value == "inl 104").Key;
-            s.SliceHook.Select(cookie);
-            combo.OnSelChange(cookie);
+            // the host's hook calls the drop-down back on a pick
+            s.SliceHook.Select(s.SliceHook.Items.First(p => p.Value == "inl 104").Key);
             Assert.Equal(104, inline.SliceNumber);
             Assert.Contains("setSlicePosition " + inline.Guid + " 1", ViewerClass.Calls);
 
+            int redraws = 0;
+            s.Map.Display.Invalidated += e => redraws++;
             s.item<ICommand>("Toolbars.Bwd").OnClick();
             Assert.Equal(102, inline.SliceNumber);
             Assert.Equal("inl 102", s.SliceHook.Text);
+            Assert.True(redraws > 0);
         }
 
         [Fact]
@@ -108,7 +110,12 @@ namespace Tests
             tool.OnMouseDown(1, 0, 50, 100);
             Assert.Same(crossline, STController.Instance.ActiveLayer);
             Assert.Same(crossline, s.Doc.SelectedItem);
-            tool.OnMouseMove(1, 0, 50, 0);
+            // a slow drag: ten moves of a tenth of a step (100 pixels a step) add up to one step
+            ViewerClass.Calls.Clear();
+            for (int y = 90; y >= 0; y -= 10)
+                tool.OnMouseMove(1, 0, 50, y);
+            Assert.Equal(12, crossline.SliceNumber);
+            Assert.Contains("setSlicePosition " + crossline.Guid + " 1", ViewerClass.Calls);
             tool.OnMouseUp(1, 0, 50, 0);
             Assert.Equal(12, crossline.SliceNumber);
             Assert.False(crossline.IsMovingSliceInMap);
@@ -125,6 +132,21 @@ namespace Tests
             s.item<ICommand>("Toolbars.SelectFromTOC").OnClick();
 
             Assert.Same(((ICompositeLayer)s.layer("Cube1")).get_Layer(0), STController.Instance.ActiveLayer);
+        }
+
+        [Fact]
+        public void ActivatingACrosslineWhileTheListShowsAnotherSeismicKeepsTheCrossline()
+        {
+            var s = TestHost.session();
+            TestHost.selectAndDisplay(s, "Cubes");
+            TestHost.selectAndDisplay(s, "Lines");
+            var crossline = (SliceLayer)((ICompositeLayer)s.layer("Cube1")).get_Layer(1);
+
+            s.Doc.SelectedItem = crossline;
+            s.item<ICommand>("Toolbars.SelectFromTOC").OnClick();
+
+            Assert.Same(crossline, STController.Instance.ActiveLayer);
+            Assert.Equal("Cube1", s.item<ActiveSeismic>("Toolbars.ActiveSeismic").comboBox.SelectedItem.ToString());
         }
 
         [Fact]

@@ -73,7 +73,7 @@ namespace Tests
                 object o = Interaction.CreateObject(item.ID);
                 if (o is IComboBox)
                 {
-                    s.SliceHook = new ComboBoxHookClass(s.App);
+                    s.SliceHook = new ComboBoxHookClass(s.App, (IComboBox)o);
                     ((ICommand)o).OnCreate(s.SliceHook);
                 }
                 else if (o is ICommand)

@@ -59,6 +59,7 @@ namespace Toolbars
         private IActiveViewEvents_ItemAddedEventHandler m_ActiveViewEventsItemAdded;
         private IActiveViewEvents_ItemDeletedEventHandler m_ActiveViewEventsItemDeleted;
         private string selectedName = "";
+        private bool syncingSelection;
         public ComboBox comboBox = new ComboBox();
 
         private void removeActiveViewEvents()
@@ -115,6 +116,8 @@ namespace Toolbars
         private void comboBox_SelectedValueChanged(Object sender, EventArgs e)
         {
             Logger.log("comboBox_SelectedValueChanged");
+            // A sync from setSelected only shows the layer chosen elsewhere.
+            if (syncingSelection) return;
             ComboBox combo = (ComboBox)sender;
             // SelectedIndex is -1 when nothing is selected; that would throw here, so this handler
             // assumes an item is chosen.
@@ -221,6 +224,7 @@ namespace Toolbars
             if (sl == null)
                 return;
             Logger.log("Entered ActiveSeismic.setSelected()");
+            syncingSelection = true;
             
             if (sl is ToolbarProxy.ISliceLayer)
             {
@@ -250,6 +254,7 @@ namespace Toolbars
                     comboBox.SelectedIndex = i; 
 
             }
+            syncingSelection = false;
             Logger.log("Leaving ActiveSeismic.setSelected()");
         }
 

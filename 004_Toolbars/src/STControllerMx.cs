@@ -761,9 +761,9 @@ namespace Toolbars {
             layer.SliceNumber = layer.SliceNumber + ns * layer.Rng[2];
 
             SetSliceX(layer.SliceNumber);
-            // Pold advances only after each move, so each drag step is measured from the previous
-            // mouse position.
-            Pold = Pnow;
+            // Pold advances only when a step is taken, so moves shorter than half a step add up
+            // until they make one.
+            if (ns != 0) Pold = Pnow;
 
             Logger.log("Leaving STControllerMx.updateSliceNrFromMouse()");
         }

@@ -206,12 +206,14 @@ namespace ESRI.ArcGIS.SystemUI
 
     /// <summary>
     /// The host's side of a drop-down: items with cookies from 1, the selected cookie (-1 for
-    /// none); it stands in for the application too, as the host's hook does.
+    /// none); it stands in for the application too, as the host's hook does. It is made for one
+    /// drop-down, which it calls back when an item is selected.
     /// </summary>
     public class ComboBoxHookClass : IComboBoxHook, ESRI.ArcGIS.ArcMapUI.IMxApplication
     {
         int m_nextCookie = 1;
-        public ComboBoxHookClass(object hook) { Hook = hook; }
+        readonly IComboBox m_combo;
+        public ComboBoxHookClass(object hook, IComboBox combo) { Hook = hook; m_combo = combo; }
         public object Hook { get; }
         public List<KeyValuePair<int, string>> Items { get; } = new List<KeyValuePair<int, string>>();
         public int Selected { get; private set; } = -1;
@@ -219,6 +221,6 @@ namespace ESRI.ArcGIS.SystemUI
         public event Action Changed;
         public int Add(string item) { Items.Add(new KeyValuePair<int, string>(m_nextCookie, item)); Changed?.Invoke(); return m_nextCookie++; }
         public void Clear() { Items.Clear(); Selected = -1; Changed?.Invoke(); }
-        public void Select(int cookie) { Selected = cookie; Changed?.Invoke(); }
+        public void Select(int cookie) { Selected = cookie; Changed?.Invoke(); m_combo.OnSelChange(cookie); }
     }
 }
