@@ -75,6 +75,31 @@ namespace Tests
         }
 
         [Fact]
+        public void DraggingEitherThumbWhileZeroCentredKeepsTheThumbsMirrored()
+        {
+            var s = TestHost.session();
+            var layer = line(s);
+            var slider = (RangeSlider)control(s, "Toolbars.ColorRampCommand");
+
+            // -5..5 of the samples -8..5 puts Low at 0.1875 of the 200 pixels; drag it to 50, then past the middle
+            raise(slider, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 0, 10, 0));
+            raise(slider, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, 50, 10, 0));
+            Assert.Equal(1 - 50 / 199.0, slider.High, 6);
+            Assert.Equal(-layer.SampleMaxEffective, layer.SampleMinEffective);
+            raise(slider, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, 150, 10, 0));
+            raise(slider, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, 150, 10, 0));
+            Assert.Equal(0.5, slider.High, 6);
+            Assert.True(layer.SampleMinEffective <= layer.SampleMaxEffective);
+
+            // the high thumb drags both the same way
+            raise(slider, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 120, 10, 0));
+            raise(slider, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, 149, 10, 0));
+            Assert.Equal(149 / 199.0, slider.High, 6);
+            Assert.Equal(-layer.SampleMaxEffective, layer.SampleMinEffective);
+            Assert.True(layer.SampleMaxEffective > 0);
+        }
+
+        [Fact]
         public void LowAndHighBoxesRevertBadInputClipToTheSamplesAndMirrorWhenZeroCentred()
         {
             var s = TestHost.session();
@@ -116,6 +141,12 @@ namespace Tests
 
             zero.OnClick();
             Assert.False(zero.Checked);
+            // the thumbs move to the linear places of -5..5 (Low at 3/13 of 199 pixels): dragging Low keeps High
+            var slider = (RangeSlider)control(s, "Toolbars.ColorRampCommand");
+            raise(slider, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 46, 10, 0));
+            raise(slider, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, 20, 10, 0));
+            raise(slider, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, 20, 10, 0));
+            Assert.Equal(5, layer.SampleMaxEffective, 6);
             type(control(s, "Toolbars.MinAmplitude"), "-6");
             zero.OnClick();
             Assert.True(layer.ZeroCenterColorRamp);
@@ -136,6 +167,7 @@ namespace Tests
             Assert.Contains("showLineHistogramDialog", err);
             Assert.Contains("showCubeHistogramDialog", err);
             Assert.Equal(min, layer.SampleMinEffective);
+            Assert.True(layer.Valid);
         }
 
         [Fact]

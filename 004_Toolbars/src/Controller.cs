@@ -339,9 +339,10 @@ namespace Toolbars
                 updateRangeSlidersFromTextBoxes();
                 isZeroCentering_ = false;
             }
-            // Runs whether the box is checked or unchecked, so unchecking keeps the current values
-            // and only stores the flag.
+            // Runs whether the box is checked or unchecked, so unchecking keeps the current values,
+            // stores the flag and places the thumbs for the linear mapping.
             updateActiveLayerFromGui();
+            if (STController.Instance.ActiveLayer != null) updateRangeSlidersFromTextBoxes();
         }
 
         //---------------------------------------------------------------------------

@@ -9,7 +9,7 @@ namespace Toolbars
     /// <summary>
     /// Paints the active colour ramp with two thumbs on it, at fractions 0 to 1 of its width.
     /// Dragging a thumb, or turning the mouse wheel to widen or narrow the range, reports the new
-    /// fractions to ColorRampController.
+    /// fractions to ColorRampController; while it zero-centres, the thumbs stay mirrored.
     /// </summary>
     public class RangeSlider : UserControl
     {
@@ -104,7 +104,14 @@ namespace Toolbars
             if (dragging_ >= 0)
             {
                 double f = fraction(e.X);
-                if (dragging_ == 0)
+                // Zero-centred: the dragged thumb stays on its own half and the other mirrors it,
+                // so the low fraction that the controller reads matches both thumbs.
+                if (ColorRampController.instance().isZeroCentered())
+                {
+                    double n = dragging_ == 0 ? Math.Min(f, 0.5) : 1.0 - Math.Max(f, 0.5);
+                    moved(n, 1.0 - n);
+                }
+                else if (dragging_ == 0)
                     moved(Math.Min(f, nmax_), nmax_);
                 else
                     moved(nmin_, Math.Max(f, nmin_));

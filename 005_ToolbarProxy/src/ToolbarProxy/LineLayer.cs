@@ -184,9 +184,6 @@ namespace ToolbarProxy
     public string rasterName()
     {
       Logger.log("Entered LineLayer.rasterName()");
-      // This also clears valid, and no path through the method sets it back, so calling it leaves
-      // the layer marked invalid until findNavigation runs again.
-      valid = false;
 
       IWorkspace ws = Workspace;
       if (ws == null)
