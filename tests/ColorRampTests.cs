@@ -19,7 +19,7 @@ namespace Tests
         }
 
         /// <summary>Raises a protected input event on a control, as the user's key or mouse does.</summary>
-        static void raise(Control c, string on, EventArgs e)
+        internal static void raise(Control c, string on, EventArgs e)
         {
             c.GetType().GetMethod(on, BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { e.GetType() }, null).Invoke(c, new object[] { e });
         }

@@ -102,7 +102,9 @@ namespace Tests
             rasters.SelectedIndex = 1;
             Assert.Equal(2, control<ComboBox>(page, "bandComboBox").Items.Count);
             control<TextBox>(page, "zScaleTextBox").Text = "2.5";
+            int refreshes = s.Map.RefreshCount;
             page.Apply();
+            Assert.True(s.Map.RefreshCount > refreshes);
             var rmd = meta<RasterMetaData>(dem);
             Assert.Equal("Dem", rmd.ElevationRasterName);
             Assert.Equal("Band_1", rmd.BandName);
@@ -114,6 +116,39 @@ namespace Tests
             control<TextBox>(page, "zScaleTextBox").Text = "1";
             page.Apply();
             Assert.Null(meta<RasterMetaData>(dem));
+
+            // the vertical domain alone is a setting too
+            page = open("Toolbars.RasterPage", new Site(), dem, s.Map);
+            control<ComboBox>(page, "verticalDomainComboBox").SelectedIndex = 2;
+            page.Apply();
+            page = open("Toolbars.RasterPage", new Site(), dem, s.Map);
+            Assert.Equal(2, control<ComboBox>(page, "verticalDomainComboBox").SelectedIndex);
+        }
+
+        [Fact]
+        public void RasterPageAppliesACatalogPickAndShowsItAgainWhenItIsNotInTheMap()
+        {
+            var s = TestHost.session();
+            string dir = TestHost.folder("rasters");
+            File.WriteAllText(Path.Combine(dir, "Dem.asc"), TestHost.LineRaster + TestHost.LineRaster);
+            File.WriteAllText(Path.Combine(dir, "Flat.asc"), TestHost.LineRaster);
+            var ws = (IRasterWorkspace)Util.rasterWorkspaceFactory().OpenFromFile(dir, 0);
+            var flat = new RasterLayerClass();
+            flat.CreateFromDataset(ws.OpenRasterDataset("Flat"));
+            s.Map.AddLayer(flat);
+
+            var page = open("Toolbars.RasterPage", new Site(), flat, s.Map);
+            ESRI.ArcGIS.CatalogUI.GxDialog.QueuePick((IDataset)ws.OpenRasterDataset("Dem"));
+            ColorRampTests.raise(control<Button>(page, "selectERasterButton"), "OnMouseClick", new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0));
+            Assert.Equal("Dem", control<ComboBox>(page, "elevationRasterCombo").SelectedItem);
+            control<TextBox>(page, "zScaleTextBox").Text = "3";
+            page.Apply();
+            Assert.Equal("Dem", meta<RasterMetaData>(flat).ElevationRasterName);
+
+            page = open("Toolbars.RasterPage", new Site(), flat, s.Map);
+            Assert.Equal("Dem", control<ComboBox>(page, "elevationRasterCombo").SelectedItem);
+            Assert.Equal(2, control<ComboBox>(page, "bandComboBox").Items.Count);
+            Assert.Equal("3", control<TextBox>(page, "zScaleTextBox").Text);
         }
 
         [Fact]

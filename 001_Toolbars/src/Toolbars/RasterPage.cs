@@ -250,10 +250,12 @@ namespace Toolbars {
                 UtilCS.Logger.log("Visible", rmd.Visible);
                 UtilCS.Logger.log("VerticalDomain", rmd.VerticalDomain);
                 if (rmd.ElevationRasterName != null && rmd.ElevationRasterName.Length > 0) {
-                    // A stored raster that is not a layer in the map is still added to the list so
-                    // that it can be selected.
-                    if (!elevationRasterCombo.Items.Contains(rmd.ElevationRasterName))
+                    // A stored raster that is not a layer in the map is still added to the list,
+                    // with its stored workspace, so that it can be selected.
+                    if (!elevationRasterCombo.Items.Contains(rmd.ElevationRasterName)) {
                         elevationRasterCombo.Items.Add(rmd.ElevationRasterName);
+                        m_workspaces.Add(rmd.ElevationRasterWorkspace);
+                    }
                     elevationRasterCombo.SelectedItem = rmd.ElevationRasterName;
                     // The band list depends on the selected raster, so it has to be refilled
                     // before the stored band name can be matched. A band that is no longer present
@@ -278,13 +280,14 @@ namespace Toolbars {
 
         /// <summary>
         /// Apply uses this to decide whether to drop the metadata. For example, blank raster, "1",
-        /// "0" and checked gives true. The vertical domain is not part of the test.
+        /// "0", checked and a blank or first vertical domain gives true.
         /// </summary>
         private bool isGuiDefaultValues() {
             double zScale = Convert.ToDouble(zScaleTextBox.Text);
             double zOffset = Convert.ToDouble(zOffsetTextBox.Text);
             bool visible = visibleCheckBox.Checked;
-            return elevationRasterCombo.SelectedIndex == 0 && zScale == 1 && zOffset == 0 && visible == true;
+            return elevationRasterCombo.SelectedIndex == 0 && zScale == 1 && zOffset == 0 && visible == true
+                && verticalDomainComboBox.SelectedIndex <= 0;
         }
 
         /// <summary>
@@ -328,7 +331,8 @@ namespace Toolbars {
 
         /// <summary>
         /// Each raster layer in the set reloads the lists and controls, so the last one found
-        /// becomes the target. Exceptions are logged and not passed to the caller.
+        /// becomes the target; the map in the set is the view that Apply refreshes. Exceptions are
+        /// logged and not passed to the caller.
         /// </summary>
         void IComPropertyPage.SetObjects(ESRI.ArcGIS.esriSystem.ISet objects) {
             UtilCS.Logger.log("Entered RasterPage.SetObjects()");
@@ -350,6 +354,8 @@ namespace Toolbars {
                         updateElevationRasters();
                         updateGuiFromDisk(m_targetLayer as ILayerExtensions);
                     }
+                    if (obj is IActiveView)
+                        m_activeView = obj as IActiveView;
                 }
             } catch (Exception ex) {
                 UtilCS.Logger.log("Caught exception", ex.Message);
@@ -485,11 +491,11 @@ namespace Toolbars {
         }
 
         /// <summary>
-        /// Shows a catalog dialog limited to raster datasets. It returns the dataset path with
-        /// doubled backslashes reduced to one, for example C:\data\\dem becomes C:\data\dem, or ""
-        /// when the dialog is cancelled.
+        /// Shows a catalog dialog limited to raster datasets. It returns the picked dataset, whose
+        /// path it logs with doubled backslashes reduced to one, for example C:\data\\dem becomes
+        /// C:\data\dem, or null when the dialog is cancelled.
         /// </summary>
-        private string getRasterPath() {
+        private IDataset getRasterDataset() {
             GxDialog dlg = new GxDialog();
             dlg.AllowMultiSelect = false;
             dlg.ObjectFilter = new GxFilterRasterDatasetsClass();
@@ -499,18 +505,21 @@ namespace Toolbars {
                 string rasterPath = getFullPath(gxDataset.Dataset);
                 rasterPath = rasterPath.Replace(@"\\", @"\");
                 UtilCS.Logger.log("rasterPath", rasterPath);
-                return rasterPath;
+                return gxDataset.Dataset;
             } else
-                return "";
+                return null;
         }
 
         private void selectERasterButton_MouseClick(object sender, MouseEventArgs e) {
-            string rasterPath = getRasterPath();
-            // After a cancel the path is "", which matches the blank item 0, so the blank entry
-            // gets selected.
-            if (!elevationRasterCombo.Items.Contains(rasterPath))
-                elevationRasterCombo.Items.Add(rasterPath);
-            elevationRasterCombo.SelectedItem = rasterPath;
+            IDataset dataset = getRasterDataset();
+            // After a cancel the name is "", which matches the blank item 0, so the blank entry
+            // gets selected. A new name goes into the list together with its workspace.
+            string rasterName = dataset == null ? "" : dataset.Name;
+            if (!elevationRasterCombo.Items.Contains(rasterName)) {
+                elevationRasterCombo.Items.Add(rasterName);
+                m_workspaces.Add(dataset.Workspace);
+            }
+            elevationRasterCombo.SelectedItem = rasterName;
             SetPageDirty(true);
         }
 
