@@ -109,6 +109,13 @@ namespace Example
 
             wireMap();
             wireLayerList();
+            // the catalog dialog: the user picks an ASCII grid file, whose folder is its raster workspace
+            ESRI.ArcGIS.CatalogUI.GxDialog.Ask = () =>
+            {
+                using (var dlg = new OpenFileDialog { Filter = "ASCII grid (*.asc)|*.asc" })
+                    return dlg.ShowDialog(this) != DialogResult.OK ? null : (IDataset)((IRasterWorkspace)new RasterWorkspaceFactoryClass()
+                        .OpenFromFile(Path.GetDirectoryName(dlg.FileName), 0)).OpenRasterDataset(Path.GetFileNameWithoutExtension(dlg.FileName));
+            };
             var statusBar = (StatusBarClass)m_app.StatusBar;
             statusBar.Changed += () => { for (int i = 0; i < 6; i++) m_status.Items[i].Text = statusBar.get_Message(i); };
             m_timer.Tick += (s, e) => updateCommands();

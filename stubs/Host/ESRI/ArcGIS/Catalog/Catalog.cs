@@ -1,6 +1,7 @@
 // Stand-in for the host's catalog and its dialog (ESRI.ArcGIS.Catalog, CatalogUI): the dialog
-// hands back the dataset that the host queued as the user's pick, and reports a cancel when
-// nothing is queued.
+// hands back the dataset that the host queued as the user's pick, else asks the host's Ask, and
+// reports a cancel when neither gives one.
+using System;
 using System.Collections.Generic;
 using ESRI.ArcGIS.esriSystem;
 using ESRI.ArcGIS.Geodatabase;
@@ -37,14 +38,18 @@ namespace ESRI.ArcGIS.CatalogUI
         /// <summary>The host queues what the user will pick in the next dialog.</summary>
         public static void QueuePick(IDataset ds) { s_picks.Enqueue(ds); }
 
+        /// <summary>How the host asks the user when nothing is queued; null is a cancel.</summary>
+        public static Func<IDataset> Ask;
+
         public bool AllowMultiSelect { get; set; }
         public string Title { get; set; }
         public IGxObjectFilter ObjectFilter { get; set; }
 
         public bool DoModalOpen(int parentWindow, out IEnumGxObject Selection)
         {
-            if (s_picks.Count == 0) { Selection = null; return false; }
-            Selection = new EnumGxObject(new List<IGxObject> { new GxDatasetClass(s_picks.Dequeue()) });
+            IDataset ds = s_picks.Count > 0 ? s_picks.Dequeue() : Ask?.Invoke();
+            if (ds == null) { Selection = null; return false; }
+            Selection = new EnumGxObject(new List<IGxObject> { new GxDatasetClass(ds) });
             return true;
         }
     }
