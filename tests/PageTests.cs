@@ -113,6 +113,10 @@ namespace Tests
             page = open("Toolbars.RasterPage", new Site(), dem, s.Map);
             Assert.Equal("Dem", control<ComboBox>(page, "elevationRasterCombo").SelectedItem);
             control<ComboBox>(page, "elevationRasterCombo").SelectedIndex = 0;
+            control<TextBox>(page, "zScaleTextBox").Text = "2";
+            page.Apply();
+            Assert.Equal("", meta<RasterMetaData>(dem).ElevationRasterName);
+            page = open("Toolbars.RasterPage", new Site(), dem, s.Map);
             control<TextBox>(page, "zScaleTextBox").Text = "1";
             page.Apply();
             Assert.Null(meta<RasterMetaData>(dem));
@@ -175,6 +179,12 @@ namespace Tests
             Assert.Equal(5, zs);
             Assert.Equal(2, vd);
             Assert.Equal("TOCChanged", ViewerClass.Calls[ViewerClass.Calls.Count - 1]);
+
+            // a fractional exaggeration survives the page
+            ext.set_vertical_exaggeration(1.5);
+            open("Toolbars.MapPropertyPage", new Site(), s.Map).Apply();
+            ext.get_vertical_exaggeration(out zs);
+            Assert.Equal(1.5, zs);
         }
     }
 }

@@ -201,10 +201,10 @@ namespace Toolbars {
 
                     double zscale = 1.0; 
                     g3dExt.get_vertical_exaggeration(out zscale);
-                    // Convert.ToInt32 rounds to the nearest integer with halves going to the even
-                    // neighbour, so 2.5 shows as 2 and 3.7 as 4. The control spans 0 to 100, and a
-                    // value outside that range raises ArgumentOutOfRangeException.
-                    zScaleNumericUpDown.Value = Convert.ToInt32(zscale);
+                    // The value is kept as it is, fractions included, so Apply writes it back
+                    // unchanged. The control spans 0 to 100, and a value outside that range raises
+                    // ArgumentOutOfRangeException.
+                    zScaleNumericUpDown.Value = Convert.ToDecimal(zscale);
 
                     Logger.log("Read zscale from Cyvelio3DExtension", zscale); 
 
@@ -222,9 +222,9 @@ namespace Toolbars {
 
                     Logger.log("Read depth conversion velocity from Cyvelio3DExtension", depth_conv_velocity); 
 
-                    // The velocity is rounded the same way, within the control's range of 0 to
+                    // The velocity is kept the same way, within the control's range of 0 to
                     // 10000 m/s.
-                    dcvNumericUpDown.Value = Convert.ToInt32(depth_conv_velocity);
+                    dcvNumericUpDown.Value = Convert.ToDecimal(depth_conv_velocity);
                 }
             }
         }
@@ -247,8 +247,9 @@ namespace Toolbars {
         }
 
         /// <summary>
-        /// Runs on every Apply without checking or clearing the dirty flag. It writes all three
-        /// values, even when the velocity controls are disabled because the domain is Any.
+        /// Runs on every Apply without checking the dirty flag, and clears it once the values are
+        /// written. It writes all three values, even when the velocity controls are disabled
+        /// because the domain is Any.
         /// </summary>
         void IComPropertyPage.Apply()
         {
@@ -279,6 +280,7 @@ namespace Toolbars {
             // holds the new values.
             LandeRex.Viewer viewer = new LandeRex.Viewer(); 
             viewer.TOCChanged();
+            SetPageDirty(false);
         }
 
         /// <summary>
@@ -381,7 +383,7 @@ namespace Toolbars {
         /// <summary>
         /// The velocity box allows 0 to 10000 and starts at 1484, set before its ValueChanged
         /// handler is attached. The exaggeration box keeps the NumericUpDown defaults of 0 to 100,
-        /// starting at 0.
+        /// starting at 0, and shows two decimals.
         /// </summary>
         private void InitializeComponent()
         {
@@ -487,6 +489,7 @@ namespace Toolbars {
             // 
             // zScaleNumericUpDown
             // 
+            this.zScaleNumericUpDown.DecimalPlaces = 2;
             this.zScaleNumericUpDown.Location = new System.Drawing.Point(164, 24);
             this.zScaleNumericUpDown.Name = "zScaleNumericUpDown";
             this.zScaleNumericUpDown.Size = new System.Drawing.Size(61, 20);

@@ -279,14 +279,14 @@ namespace Toolbars {
         }
 
         /// <summary>
-        /// Apply uses this to decide whether to drop the metadata. For example, blank raster, "1",
-        /// "0", checked and a blank or first vertical domain gives true.
+        /// Apply uses this to decide whether to drop the metadata. For example, a blank or no
+        /// raster, "1", "0", checked and a blank or first vertical domain gives true.
         /// </summary>
         private bool isGuiDefaultValues() {
             double zScale = Convert.ToDouble(zScaleTextBox.Text);
             double zOffset = Convert.ToDouble(zOffsetTextBox.Text);
             bool visible = visibleCheckBox.Checked;
-            return elevationRasterCombo.SelectedIndex == 0 && zScale == 1 && zOffset == 0 && visible == true
+            return elevationRasterCombo.SelectedIndex <= 0 && zScale == 1 && zOffset == 0 && visible == true
                 && verticalDomainComboBox.SelectedIndex <= 0;
         }
 
@@ -302,14 +302,15 @@ namespace Toolbars {
                 rmd = new RasterMetaData();
                 extensions.AddExtension(rmd);
             }
-            // When the blank item is selected, the raster name and workspace already stored are
-            // left unchanged.
+            // When the blank item is selected, the stored raster name is cleared; its workspace is
+            // left as it was.
             if (elevationRasterCombo.SelectedItem != null && elevationRasterCombo.SelectedIndex > 0) {
                 // For example, combo index 3 reads m_workspaces[2].
                 idx = elevationRasterCombo.SelectedIndex - 1; // -1 because of the empty element at index 0
                 rmd.ElevationRasterWorkspace = m_workspaces[idx];
                 rmd.ElevationRasterName = elevationRasterCombo.SelectedItem.ToString();
-            }
+            } else
+                rmd.ElevationRasterName = "";
             // The band combo is enabled only for rasters with more than one band, so single-band
             // rasters store an empty band name.
             if (bandComboBox.Enabled)
