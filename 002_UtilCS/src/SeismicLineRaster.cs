@@ -103,9 +103,8 @@ namespace UtilCS
                 return;
             }
             UtilCS.Logger.log("Casted to IRasterWorkspaceEx");
-            // Opens with the short name, not fullName, even though hasRaster was checked with
-            // fullName.
-            rasterDataset = worksp.OpenRasterDataset(name);
+            // Opens with fullName, the name that hasRaster found.
+            rasterDataset = worksp.OpenRasterDataset(fullName);
         }
 
         private void oldWay(IWorkspace ws, string name)

@@ -284,6 +284,7 @@ namespace UtilCS
             var selection = map().FeatureSelection;
             (selection as IEnumFeatureSetup).AllFields = true;
             var enumFeature = selection as IEnumFeature;
+            enumFeature.Reset();
             var feature = enumFeature.Next();
             while (feature != null)
             {
