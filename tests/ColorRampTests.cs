@@ -103,8 +103,11 @@ namespace Tests
         public void LowAndHighBoxesRevertBadInputClipToTheSamplesAndMirrorWhenZeroCentred()
         {
             var s = TestHost.session();
-            var layer = line(s);
             Control low = control(s, "Toolbars.MinAmplitude"), high = control(s, "Toolbars.MaxAmplitude");
+            // with the other box still empty, a typed value is reverted
+            type(low, "-3");
+            Assert.NotEqual("-3", low.Text);
+            var layer = line(s);
             string before = low.Text;
 
             type(low, "abc");
@@ -157,6 +160,8 @@ namespace Tests
         public void HistogramDialogsGetTheActiveSeismicsRange()
         {
             var s = TestHost.session();
+            STController.Instance.ActiveLayer = null;
+            s.item<ICommand>("Toolbars.HistogramCommand").OnClick();
             var layer = line(s);
             double min = layer.SampleMinEffective;
 

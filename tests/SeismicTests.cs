@@ -78,9 +78,12 @@ namespace Tests
         public void SliceDropDownAndBackwardsMoveTheActiveSlice()
         {
             var s = TestHost.session();
+            var combo = s.item<SliceCombo>("Toolbars.SliceCombo");
+            // Enter on typed text with no listed slice selected does nothing
+            combo.OnEditChange("104");
+            combo.OnEnter();
             TestHost.selectAndDisplay(s, "Cubes");
             var inline = (SliceLayer)STController.Instance.ActiveLayer;
-            var combo = s.item<SliceCombo>("Toolbars.SliceCombo");
 
             // the host's hook calls the drop-down back on a pick
             s.SliceHook.Select(s.SliceHook.Items.First(p => p.Value == "inl 104").Key);

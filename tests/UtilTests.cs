@@ -57,6 +57,7 @@ namespace Tests
             var outer = new GroupLayerClass { Name = "outer" };
             outer.Add(new FeatureLayerClass());
             outer.Add(inner);
+            outer.Add(new GroupLayerClass { Name = "after" });
             var line = new LineLayer();
             app.MxDocument.Map.AddLayer(outer);
             app.MxDocument.Map.AddLayer(line);
@@ -65,6 +66,9 @@ namespace Tests
             Assert.Equal(new ISeismicLayer[] { line, slice }, Util.findLayers<ISeismicLayer>());
             Assert.Equal(new ISeismicLayer[] { line, slice }, Toolbars.UtilGSX.findLayers<ISeismicLayer>());
             Assert.Same(inner, Toolbars.UtilGSX.findParent(slice));
+            new LandeRex.Viewer().TOCChanged();
+            Assert.Equal(new ILayer[] { outer, inner, slice }, Toolbars.UtilGSX.findPath(slice));
+            Assert.Equal(new ILayer[] { outer, inner, slice }, Toolbars.Visitor.findPath(slice));
         }
 
         [Fact]

@@ -41,6 +41,7 @@ namespace Toolbars
             docActEvents.ContentsChanged += m_ActiveViewEventsContentsChanged;
             docActEvents.ItemAdded += m_ActiveViewEventsItemAdded;
             docActEvents.ItemDeleted += m_ActiveViewEventsItemDeleted;
+            m_activeViewEvents = docActEvents;
             Logger.log("Leaving ActiveSeismic.setUpActiveViewEvents()");
         }
     }

@@ -58,6 +58,7 @@ namespace Toolbars
         private IActiveViewEvents_ContentsChangedEventHandler m_ActiveViewEventsContentsChanged;
         private IActiveViewEvents_ItemAddedEventHandler m_ActiveViewEventsItemAdded;
         private IActiveViewEvents_ItemDeletedEventHandler m_ActiveViewEventsItemDeleted;
+        private IActiveViewEvents_Event m_activeViewEvents;
         private string selectedName = "";
         private bool syncingSelection;
         public ComboBox comboBox = new ComboBox();
@@ -65,9 +66,9 @@ namespace Toolbars
         private void removeActiveViewEvents()
         {
             Logger.log("Entered ActiveSeismic.removeActiveViewEvents()");
-            // Handlers are detached from the current focus map, so this must run before the focus
-            // map changes.
-            IActiveViewEvents_Event docActEvents = (IActiveViewEvents_Event)((IMxDocument)m_application.Document).FocusMap;
+            // Handlers are detached from the map they were attached to, which the document events
+            // have already replaced as the focus map.
+            IActiveViewEvents_Event docActEvents = m_activeViewEvents;
             docActEvents.ContentsChanged -= m_ActiveViewEventsContentsChanged;
             docActEvents.ItemAdded -= m_ActiveViewEventsItemAdded;
             docActEvents.ItemDeleted -= m_ActiveViewEventsItemDeleted;

@@ -115,8 +115,11 @@ namespace Toolbars
             // Reloads ramp definitions on every call, so ramps added on disk appear without
             // restarting.
             ColorRamps.reloadSystemColorRamps();  
-            // Clearing resets SelectedIndex to -1, so the selection is lost each time the list
-            // reloads.
+            // Clearing resets SelectedIndex to -1, so the selection is put back once the list is
+            // refilled; the previews it held are released.
+            int selected = comboBox_.SelectedIndex;
+            foreach (MyBitmap item in comboBox_.Items)
+                item.bitmap_.Dispose();
             comboBox_.Items.Clear();
             int num = ColorRamps.numColorRamps();
             for (int i = 0; i < num; ++i)
@@ -128,6 +131,8 @@ namespace Toolbars
                 ColorRamps.getColorRampTable(i, colors);
                 comboBox_.Items.Add(new MyBitmap(createBitMap(colors, 164, 15), s));
             }
+            if (selected < num)
+                setColorRamp(selected);
 
         }
 
@@ -173,7 +178,7 @@ namespace Toolbars
         }
 
         /// <summary>
-        /// Every click reloads the ramps, which clears the current selection.
+        /// Every click reloads the ramps and keeps the current selection.
         /// </summary>
         void comboBox__Click(object sender, EventArgs e)
         {
@@ -233,11 +238,13 @@ namespace Toolbars
 
             Point cPoint = new Point(e.Bounds.Left + 3, e.Bounds.Top + 5);
             String label = check.ToString();
-            // Creates a font and brush on every draw without disposing them.
+            // Creates a font and brush on every draw and disposes them once the label is drawn.
             System.Drawing.Font fFont = new System.Drawing.Font("TimesNewRoman", 8);
             SolidBrush sBrush = new SolidBrush(System.Drawing.Color.Black);
 
             e.Graphics.DrawString(label, fFont, sBrush, cPoint);
+            fFont.Dispose();
+            sBrush.Dispose();
 
             Point bPoint = new Point(e.Bounds.Left + 3, e.Bounds.Top + 19);
             e.Graphics.DrawImage(check.bitmap_, bPoint);
@@ -307,7 +314,7 @@ namespace Toolbars
         }
         
         /// <summary>
-        /// Returns -1 when no ramp is selected, for example right after a reload.
+        /// Returns -1 when no ramp is selected, for example before one is chosen.
         /// </summary>
         public int currentColorRamp()
         {

@@ -66,11 +66,11 @@ namespace Toolbars
             double max;
             double abs, seismicSampleMin, seismicSampleMax;
 
-            // If typed in number is not double or is bigger than max
-            // revert to previous min
+            // If typed in number is not double or is bigger than max,
+            // or the max box holds no number, revert to previous min
             double test;
             bool valid = double.TryParse(tb.Text, out test);
-            max = Convert.ToDouble(maxAmplitude_.Text);
+            if (!double.TryParse(maxAmplitude_.Text, out max)) valid = false;
             if (!valid || test > max)
             {
                 Logger.log("Typed in invalid min, reverting to old min");
@@ -177,14 +177,15 @@ namespace Toolbars
         {
             TextBox tb = maxAmplitude_;
             Logger.log("ColorRampController.MaxAmplitude", tb.Text);
-            double min = Convert.ToDouble(minAmplitude_.Text);
+            double min;
             double new_max;
             double abs, seismicSampleMin, seismicSampleMax;
 
-            // If typed in number is not double or is less than min
-            // revert to previous max
+            // If typed in number is not double or is less than min,
+            // or the min box holds no number, revert to previous max
             double test;
             bool valid = double.TryParse(tb.Text, out test);
+            if (!double.TryParse(minAmplitude_.Text, out min)) valid = false;
             if (!valid || min > test)
             {
                 Logger.log("Typed in invalid max, reverting to old max");
@@ -560,10 +561,9 @@ namespace Toolbars
             oldMin_ = effectiveSampleMin;
             oldMax_ = effectiveSampleMax;
 
-            // The layer's ramp name is used only for the slider. The combo and the active ramp
-            // keep the global active index.
+            // The layer's ramp becomes the active ramp, shown by the slider and the combo.
             string colorRamp = sl.ColorRamp;
-            int defaultColorMapIndex = ColorRamps.getActiveColorRamp();
+            int defaultColorMapIndex = ColorRamps.getColorRampIndexFromName(colorRamp);
             ColorRamps.setActiveColorRamp(defaultColorMapIndex); // This is hack because must differentiate ToolbarProxy from Mx.
 
             string s = string.Format("{0:00.0}", effectiveSampleMin);
@@ -842,7 +842,7 @@ namespace Toolbars
         public override void OnClick()
         {            
             STControllerMx stc = STController.Instance;
-            if(stc != null)
+            if(stc != null && stc.ActiveLayer != null)
             {
                 ISeismicLayer sl = stc.ActiveLayer;
                 

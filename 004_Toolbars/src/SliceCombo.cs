@@ -171,9 +171,10 @@ namespace Toolbars
     {
       Logger.log("SliceCombo::OnEnter");
       // Typing is allowed, but Enter acts on the hook's current selection cookie, not on the typed
-      // text.
+      // text; with no listed item selected it does nothing.
       int cookie = comboHook.Selected;
-      OnSelChange(cookie);
+      if (cookie2slice.ContainsKey(cookie))
+        OnSelChange(cookie);
     }
 
     public void OnFocus(bool set)

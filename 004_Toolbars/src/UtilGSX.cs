@@ -211,6 +211,7 @@ namespace Toolbars
             ISelection sel = UtilCS.Util.map().FeatureSelection;
             ((IEnumFeatureSetup)sel).AllFields = true;
             IEnumFeature ef = (IEnumFeature)sel;
+            ef.Reset();
             IFeature f = ef.Next();
             while (null != f)
             {
@@ -443,9 +444,10 @@ namespace Toolbars
             {
                 ILayer layer = group.get_Layer(i);
                 {
-                    // This is a hard cast, so it throws for any child that is not a seismic layer,
-                    // including plain group layers.
-                    if (((ToolbarProxy.ISeismicLayer)layer).Guid == sl.Guid)
+                    // Children that are not seismic layers, plain group layers included, are
+                    // skipped here; groups are searched below.
+                    ToolbarProxy.ISeismicLayer s = layer as ToolbarProxy.ISeismicLayer;
+                    if (s != null && s.Guid == sl.Guid)
                     {
                         layers.Add(layer);
                         return;
@@ -455,7 +457,10 @@ namespace Toolbars
                     {
                         findPathBelowGroup(l, sl, ref layers);
                         if ( layers.Count > 0 )
+                        {
                             layers.Add(layer);
+                            return;
+                        }
                     }
                 }
             }//for layers in group

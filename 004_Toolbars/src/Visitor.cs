@@ -14,7 +14,7 @@ namespace Toolbars
 
         /// <summary>
         /// Expects path to end in a group layer. It visits each leaf with the full path that leads
-        /// to it and pops one entry per level on the way back.
+        /// to it, pops each leaf after its visit and the group itself on the way back.
         /// </summary>
         public static void visitBelowGroup(ref List<ILayer> path, VisitLayerDelegate func)
         {
@@ -31,16 +31,16 @@ namespace Toolbars
                 else
                 {
                     func(path);
+                    path.RemoveAt(path.Count - 1);
                 }
             }
-            // Removes the last child that was added; group entries are popped by the nested call,
-            // so path returns to its entry state only when the group has children.
+            // Removes the group itself; its children were popped above or by the nested call.
             path.RemoveRange(path.Count-1, 1);
         }
 
         /// <summary>
-        /// Top-level entries are never removed from path, so a callback sees earlier top-level
-        /// layers ahead of the current one.
+        /// Each top-level entry is removed from path after its visit, so a callback sees only the
+        /// layers that lead to the current one.
         /// </summary>
         public static void visitAll(VisitLayerDelegate func)
         {
@@ -59,6 +59,7 @@ namespace Toolbars
                 else
                 {
                     func(path);
+                    path.RemoveAt(path.Count - 1);
                 }
             }//for layers in map
         }
@@ -71,9 +72,8 @@ namespace Toolbars
                     ToolbarProxy.ISeismicLayer l = p.Last() as ToolbarProxy.ISeismicLayer;
                     if (l != null && l.Guid == sl.Guid)
                     {
-                        // Keeps a reference to the shared, mutating path list rather than a copy,
-                        // so its contents after visitAll are not the matched path.
-                        path = p;
+                        // A copy, as the shared path list changes as the visit goes on.
+                        path = new List<ILayer>(p);
                         return;
                     }
                 }
