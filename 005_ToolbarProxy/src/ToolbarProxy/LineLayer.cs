@@ -292,14 +292,13 @@ namespace ToolbarProxy
 
       navigation.QueryPointAndDistance(
         esriSegmentExtension.esriNoExtension, pnt,
-        true, out_pnt, ref distance,
-        ref dist_along_curve, ref b_on_right_side);
+        true, out_pnt, ref dist_along_curve,
+        ref distance, ref b_on_right_side);
       
       Logger.log("Leaving LineLayer.distanceToPoint()");
-      // The value returned is the distance along the line to the nearest point, not the
-      // perpendicular offset held in distance; the true flag asks for it as a ratio of the line
-      // length, between 0 and 1.
-      return dist_along_curve;
+      // The value returned is the distance from the line to the point, which picks the closest
+      // line; the true flag asks only for the distance along the line as a ratio of its length.
+      return distance;
     }
 
     public IEnvelope Extent

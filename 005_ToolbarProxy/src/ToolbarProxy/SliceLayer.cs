@@ -231,6 +231,7 @@ namespace ToolbarProxy
 				System.Drawing.Font fnt 
 					= new System.Drawing.Font("Arial", 9.0f, System.Drawing.FontStyle.Regular);
 				textSymbol.Font = ESRI.ArcGIS.ADF.COMSupport.OLE.GetIFontDispFromFont(fnt);
+				fnt.Dispose();
 
 				
 				ESRI.ArcGIS.Display.IRgbColor rgbColor2 = rgbColor as ESRI.ArcGIS.Display.IRgbColor;
