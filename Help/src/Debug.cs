@@ -93,7 +93,7 @@ namespace Help
                     UtilCS.Logger.log("path", dbgview);
                     // A missing executable throws Win32Exception, which the catch below logs
                     // instead of passing to the host.
-                    System.Diagnostics.Process.Start(@dbgview);
+                    System.Diagnostics.Process.Start(dbgview);
                 }
                 else
                 {

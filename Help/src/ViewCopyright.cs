@@ -92,7 +92,7 @@ namespace Help
                     UtilCS.Logger.log("path", path);
                     // Process.Start opens the .rtf with whatever program the shell associates with
                     // it. A missing file or no association throws, which the catch below logs.
-                    System.Diagnostics.Process.Start(@path);
+                    System.Diagnostics.Process.Start(path);
                 }
                 else
                 {
