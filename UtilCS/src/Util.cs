@@ -76,9 +76,7 @@ namespace UtilCS
         {
             // Creates AppRef, which gives the running ArcMap application rather than a new
             // instance.
-            System.Type typeFromCLSID = typeof(AppRefClass);
-            object obj2 = System.Activator.CreateInstance(typeFromCLSID);
-            return (obj2 as IApplication);
+            return System.Activator.CreateInstance(typeof(AppRefClass)) as IApplication;
         }
 
         public static IMxDocument document()
@@ -332,8 +330,7 @@ namespace UtilCS
 
             // Used whenever the workspace, feature class, feature or shape cannot supply a spatial
             // reference.
-            var usc = new ESRI.ArcGIS.Geometry.UnknownCoordinateSystem();
-            return usc as ISpatialReference;
+            return new ESRI.ArcGIS.Geometry.UnknownCoordinateSystem();
         }
 
         public static string getLicensesDir()
