@@ -52,7 +52,7 @@ namespace UtilCS
         /// </summary>
         private static void addBelowGroup<T>(ICompositeLayer group, ref List<T> layers) where T : class
         {
-            for (int i = 0, end2 = group.Count; i < end2; i++)
+            for (int i = 0, end = group.Count; i < end; i++)
             {
                 // get_Layer is called a second time below when the cast fails, so each
                 // non-matching child costs two COM calls.

@@ -216,8 +216,8 @@ namespace UtilCS
         /// </summary>
         public static void save(IWorkspace workspace, IVariantStream stream)
         {
-            esriWorkspaceType gdbType = workspace.WorkspaceFactory.WorkspaceType;
-            stream.Write(gdbType);
+            esriWorkspaceType wsType = workspace.WorkspaceFactory.WorkspaceType;
+            stream.Write(wsType);
             IPropertySet2 props = workspace.ConnectionProperties as IPropertySet2;
             stream.Write(props);
         }
@@ -254,7 +254,7 @@ namespace UtilCS
 
         public static void addBelowGroup<T>(ICompositeLayer group, ref List<T> layers) where T : class
         {
-            for (int i = 0, end2 = group.Count; i < end2; i++)
+            for (int i = 0, end = group.Count; i < end; i++)
             {
                 var itemLayer = group.Layer[i] as T;
                 if (itemLayer != null)
@@ -574,16 +574,16 @@ namespace UtilCS
             return System.IO.Path.GetFullPath(System.IO.Path.Combine(Dir, File));
         }
 
-        public static bool PathFileExists(string p0)
+        public static bool PathFileExists(string path)
         {
-            return Shlwapi.PathFileExists(p0) == 1;
+            return Shlwapi.PathFileExists(path) == 1;
         }
 
-        public static bool PathIsRelative(string p0)
+        public static bool PathIsRelative(string path)
         {
             // shlwapi returns TRUE as 1. The comparison assumes it does not return some other
             // nonzero value.
-            return Shlwapi.PathIsRelative(p0) == 1;
+            return Shlwapi.PathIsRelative(path) == 1;
         }
 
         public static bool PathRelativePathTo(out string relative_path, string Dir, string File)
@@ -591,16 +591,16 @@ namespace UtilCS
             StringBuilder sb = new StringBuilder(Shlwapi.MAX_PATH);
             // Dir is treated as a directory, and the target attribute 0 is taken as a directory
             // too. The result holds at most MAX_PATH characters.
-            int p0 = Shlwapi.PathRelativePathTo(sb, Dir, System.IO.FileAttributes.Directory, File, 0);
+            int result = Shlwapi.PathRelativePathTo(sb, Dir, System.IO.FileAttributes.Directory, File, 0);
             relative_path = sb.ToString();
-            return p0 == 1;
+            return result == 1;
         }
 
-        public static string PathRemoveFileSpec(string p0)
+        public static string PathRemoveFileSpec(string path)
         {
             // The buffer is sized to MAX_PATH, so a longer input exceeds what the native call
             // expects.
-            StringBuilder sb = new StringBuilder(p0, Shlwapi.MAX_PATH);
+            StringBuilder sb = new StringBuilder(path, Shlwapi.MAX_PATH);
             Shlwapi.PathRemoveFileSpec(sb);
             return sb.ToString();
         }
