@@ -11,18 +11,16 @@ namespace UtilCS
     {
         public static void Registration(Type registerType)
         {
-            string text;
             // The doubled braces give a literal brace on each side of the GUID, forming the CLSID
             // registry key path.
-            text = $@"HKEY_CLASSES_ROOT\CLSID\{{{registerType.GUID}}}";
-            MxCommands.Register(text);
+            string regKey = $@"HKEY_CLASSES_ROOT\CLSID\{{{registerType.GUID}}}";
+            MxCommands.Register(regKey);
         }
 
         public static void Unregistration(Type registerType)
         {
-            string text;
-            text = $@"HKEY_CLASSES_ROOT\CLSID\{{{registerType.GUID}}}";
-            MxCommands.Unregister(text);
+            string regKey = $@"HKEY_CLASSES_ROOT\CLSID\{{{registerType.GUID}}}";
+            MxCommands.Unregister(regKey);
         }
     }
 }

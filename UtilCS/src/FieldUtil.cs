@@ -16,9 +16,7 @@ namespace UtilCS
 		{
 			// Returns false only when the field does not exist. In that case value is left
 			// unchanged.
-			int idx;
-
-			idx = fc.FindField(name);
+			int idx = fc.FindField(name);
 			if (idx < 0)
 			{
 				return false;
