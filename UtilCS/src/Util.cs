@@ -335,7 +335,7 @@ namespace UtilCS
 
         public static string getLicensesDir()
         {
-            StringBuilder licensesDir = new StringBuilder(260);
+            StringBuilder licensesDir = new StringBuilder(Shlwapi.MAX_PATH);
             // CSIDL 28 is the local application data folder. The return code is not checked, so a
             // failed call yields a path relative to the licence subfolder.
             SHGetFolderPath(IntPtr.Zero, 28, IntPtr.Zero, 0x00000000, licensesDir);
