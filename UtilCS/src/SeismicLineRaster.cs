@@ -126,7 +126,7 @@ namespace UtilCS
             string name = fi.Name;
             if (Util.isGdb(dir))
             {
-                IRasterWorkspaceEx worksp = (ESRI.ArcGIS.Geodatabase.IRasterWorkspaceEx)Util.rasterWorkspaceFactory(esriWorkspaceType.esriLocalDatabaseWorkspace).OpenFromFile(dir, 0);
+                IRasterWorkspaceEx worksp = (IRasterWorkspaceEx)Util.rasterWorkspaceFactory(esriWorkspaceType.esriLocalDatabaseWorkspace).OpenFromFile(dir, 0);
                 var ws = worksp as IWorkspace;
                 // The expected path is set before the existence check, so callers get a path even
                 // when the raster is absent.
