@@ -87,8 +87,7 @@ namespace UtilCS
                 return null;
             }
 
-            var doc = app.Document;
-            return (doc as IMxDocument);
+            return app.Document as IMxDocument;
         }
 
         public static IMap map()
