@@ -227,11 +227,11 @@ namespace UtilCS
         /// </summary>
         public static List<T> findLayers<T>() where T : class
         {
-            var mm = map();
+            var focusMap = map();
             var result = new List<T>();
-            for (int i = 0, end = mm.LayerCount; i < end; ++i)
+            for (int i = 0, end = focusMap.LayerCount; i < end; ++i)
             {
-                var layer = mm.Layer[i];
+                var layer = focusMap.Layer[i];
                 var itemLayer = layer as T;
                 if (itemLayer != null)
                 {
