@@ -332,10 +332,8 @@ namespace Toolbars {
             }
         }
 
-        int IComPropertyPage.this[int controlID] {
-            get {
-                return 0;
-            }
+        int IComPropertyPage.get_HelpContextID(int controlID) {
+            return 0;
         }
 
         int IComPropertyPage.Priority {

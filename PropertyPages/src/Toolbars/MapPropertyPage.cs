@@ -308,12 +308,9 @@ namespace Toolbars {
             }
         }
 
-        int IComPropertyPage.this[int controlID]
+        int IComPropertyPage.get_HelpContextID(int controlID)
         {
-            get
-            {
-                return 0;
-            }
+            return 0;
         }
 
         int IComPropertyPage.Priority

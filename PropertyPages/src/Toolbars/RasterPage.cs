@@ -422,8 +422,8 @@ namespace Toolbars {
             get { return string.Empty; }
         }
 
-        int IComPropertyPage.this[int controlID] {
-            get { return 0; }
+        int IComPropertyPage.get_HelpContextID(int controlID) {
+            return 0;
         }
 
         int IComPropertyPage.Priority {

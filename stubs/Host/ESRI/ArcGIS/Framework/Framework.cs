@@ -47,7 +47,7 @@ namespace ESRI.ArcGIS.Framework
         void Show();
         void Hide();
         string HelpFile { get; }
-        int this[int controlID] { get; }
+        int get_HelpContextID(int controlID);
     }
 
     public class StatusBarClass : IStatusBar
