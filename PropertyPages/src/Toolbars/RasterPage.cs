@@ -319,7 +319,7 @@ namespace Toolbars {
                 rmd.BandName = "";
             rmd.ZScale = Convert.ToDouble(zScaleTextBox.Text);
             rmd.ZOffset = Convert.ToDouble(zOffsetTextBox.Text);
-            rmd.Visible = (bool)visibleCheckBox.Checked;
+            rmd.Visible = visibleCheckBox.Checked;
             rmd.VerticalDomain = verticalDomainComboBox.SelectedIndex;
 
             UtilCS.Logger.log("ElevationRasterName", rmd.ElevationRasterName);
