@@ -149,17 +149,17 @@ namespace Toolbars {
                 return false;
             }
 
-            bool bMapDocument = false;
+            bool bIsMap = false;
             objects.Reset();
             object obj;
             while ((obj = objects.Next()) != null)
             {
                 if (obj != null && obj is IMap)
                 {
-                    bMapDocument = true;
+                    bIsMap = true;
                 }
             }
-            return bMapDocument;
+            return bIsMap;
         }
 
         void IComPropertyPage.SetObjects(ISet objects)

@@ -500,9 +500,9 @@ namespace Toolbars {
             GxDialog dlg = new GxDialog();
             dlg.AllowMultiSelect = false;
             dlg.ObjectFilter = new GxFilterRasterDatasetsClass();
-            IEnumGxObject gxObject;
-            if (dlg.DoModalOpen(0, out gxObject)) {
-                IGxDataset gxDataset = gxObject.Next() as IGxDataset;
+            IEnumGxObject gxObjects;
+            if (dlg.DoModalOpen(0, out gxObjects)) {
+                IGxDataset gxDataset = gxObjects.Next() as IGxDataset;
                 string rasterPath = getFullPath(gxDataset.Dataset);
                 rasterPath = rasterPath.Replace(@"\\", @"\");
                 UtilCS.Logger.log("rasterPath", rasterPath);
@@ -542,8 +542,8 @@ namespace Toolbars {
         /// </summary>
         private void zOffsetTextBox_Validating(object sender, CancelEventArgs e) {
             string text = zOffsetTextBox.Text;
-            double scale = 1;
-            if (Double.TryParse(text, out scale))
+            double offset = 1;
+            if (Double.TryParse(text, out offset))
                 SetPageDirty(true);
             else
                 zOffsetTextBox.Text = "0";
