@@ -445,7 +445,7 @@ namespace ToolbarProxy
         /// </summary>
         private object getFeatureClassFieldObject(string FieldName)
         {
-            IWorkspace ws = Workspace as IWorkspace;
+            IWorkspace ws = Workspace;
             if (ws == null)
             {
                 UtilCS.Logger.log("Could not open FileGDBWorkspace.");

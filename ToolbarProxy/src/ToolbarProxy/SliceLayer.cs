@@ -33,11 +33,11 @@ namespace ToolbarProxy
         ESRI.ArcGIS.Geometry.IEnvelope aoi = null;
 		
 		ESRI.ArcGIS.Geometry.ISpatialReference spatialReference = 
-			new UnknownCoordinateSystemClass() as ESRI.ArcGIS.Geometry.ISpatialReference;
+			new UnknownCoordinateSystemClass();
 		// spatialReference for display
 		
 		ESRI.ArcGIS.Geometry.ISpatialReference nativeSpatialReference = 
-			new UnknownCoordinateSystemClass() as ESRI.ArcGIS.Geometry.ISpatialReference;
+			new UnknownCoordinateSystemClass();
 		// spatialReference for cube data
 
 		double[]	rng = null;
@@ -107,7 +107,7 @@ namespace ToolbarProxy
 		{
 			UtilCS.Logger.log("Entered InlOutline()");
 
-			outline = new ESRI.ArcGIS.Geometry.PolylineClass() as ESRI.ArcGIS.Geometry.IPolyline;
+			outline = new ESRI.ArcGIS.Geometry.PolylineClass();
 			outline.SpatialReference = spatialReference;
 			ESRI.ArcGIS.Geometry.IPoint pnt0 = newPoint();
 			ESRI.ArcGIS.Geometry.IPoint pnt1 = newPoint();
@@ -130,7 +130,7 @@ namespace ToolbarProxy
 		{
 			UtilCS.Logger.log("Entered CrlOutline()");
 
-			outline = new ESRI.ArcGIS.Geometry.PolylineClass() as ESRI.ArcGIS.Geometry.IPolyline;
+			outline = new ESRI.ArcGIS.Geometry.PolylineClass();
 			outline.SpatialReference = spatialReference;
 			ESRI.ArcGIS.Geometry.IPoint pnt0 = newPoint();
 			ESRI.ArcGIS.Geometry.IPoint pnt1 = newPoint();
@@ -151,7 +151,7 @@ namespace ToolbarProxy
 
 		void TOutline()
 		{
-			outline = new ESRI.ArcGIS.Geometry.PolylineClass() as ESRI.ArcGIS.Geometry.IPolyline;
+			outline = new ESRI.ArcGIS.Geometry.PolylineClass();
 			outline.SpatialReference = spatialReference;
 			ESRI.ArcGIS.Geometry.IPointCollection pntColl 
 				= outline as ESRI.ArcGIS.Geometry.IPointCollection;
@@ -186,7 +186,7 @@ namespace ToolbarProxy
 				sym.Width = 1.2;
 				rgbColor.Blue = 255;
 			}
-			ESRI.ArcGIS.Display.IColor col = rgbColor as ESRI.ArcGIS.Display.IColor;
+			ESRI.ArcGIS.Display.IColor col = rgbColor;
 			sym.Color = col;
 			ESRI.ArcGIS.Display.ISymbol isym = sym as ESRI.ArcGIS.Display.ISymbol;
 			Display.SetSymbol(isym);
@@ -238,7 +238,7 @@ namespace ToolbarProxy
 				// This reuses the line's color object. The line symbol already has its own color,
 				// so the label is drawn in black.
 				rgbColor2.Red=rgbColor2.Green=rgbColor2.Blue=0;	//black
-				textSymbol.Color = rgbColor as ESRI.ArcGIS.Display.IColor;
+				textSymbol.Color = rgbColor;
 
 				textSymbol.VerticalAlignment = esriTextVerticalAlignment.esriTVACenter;
 
