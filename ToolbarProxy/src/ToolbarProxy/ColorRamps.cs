@@ -94,8 +94,7 @@ namespace ToolbarProxy
     {
       // The table's own length sets how many entries the native side fills, so the caller must
       // size the array before the call; an empty array asks for zero colors.
-      int n = table.Length;
-      ColorRamps_getColorRampTable(i, n, table);
+      ColorRamps_getColorRampTable(i, table.Length, table);
     }
 
     /// <summary>
@@ -120,8 +119,7 @@ namespace ToolbarProxy
         ColorRamps.Color_int2rgba(c, ref r, ref g, ref b, ref a);
         // Color.FromArgb takes alpha first, so the unpacked bytes are reordered here; e.g.
         // r=255,g=0,b=0,a=255 gives opaque red.
-        Color colorObj = Color.FromArgb(a,r,g,b);
-        list.Add(colorObj);
+        list.Add(Color.FromArgb(a,r,g,b));
       }
       Logger.log("Leaving ColorRamps.getColorRampList()");
     }

@@ -69,10 +69,8 @@ namespace ToolbarProxy
       try
       {
         version = Convert.ToInt32(vsio.Read());
-        object tmpObj = vsio.Read();
-        visible = Convert.ToBoolean(tmpObj);
-        tmpObj = vsio.Read();
-        showLabels = Convert.ToBoolean(tmpObj);
+        visible = Convert.ToBoolean(vsio.Read());
+        showLabels = Convert.ToBoolean(vsio.Read());
         // Version 1 streams stop after showLabels, so verticalDomain keeps its field default of 1
         // for them.
         if (version > 1)

@@ -51,8 +51,7 @@ namespace ToolbarProxy
       IColor color = rgb;
       lsym.Color = color;
 
-      var sym = lsym as ISymbol;
-      Display.SetSymbol(sym);
+      Display.SetSymbol(lsym as ISymbol);
 
       Display.StartDrawing(Display.hDC, (short)esriScreenCache.esriNoScreenCache);
       //Delineate seismic line

@@ -429,11 +429,7 @@ namespace ToolbarProxy
             get
             {
                 UtilCS.Logger.log("Entered SliceLayer.URL.get()");
-                string url = getFeatureClassField("URL");
-                if (url == null)
-                    return null;
-                else
-                    return url;
+                return getFeatureClassField("URL");
             }
         }
 
@@ -475,8 +471,7 @@ namespace ToolbarProxy
                 return "";
             }
 
-            int fieldIndex;
-            fieldIndex = fc.FindField(FieldName);
+            int fieldIndex = fc.FindField(FieldName);
             if (fieldIndex < 0)
             {
                 UtilCS.Logger.log("Could not find field: " + FieldName);
@@ -500,19 +495,17 @@ namespace ToolbarProxy
 
         public double getFeatureClassFieldDouble(string FieldName)
         {
-            double retval;
             object o = getFeatureClassFieldObject(FieldName);
             if (o == null || o == System.DBNull.Value) return Double.NaN;
 
             try
             {
-                retval = Convert.ToDouble(o);
+                return Convert.ToDouble(o);
             }
             catch (Exception)
             {
                 return Double.NaN;
             }
-            return retval;
         }
         #endregion
         #endregion

@@ -188,8 +188,7 @@ namespace ToolbarProxy
 			}
 			ESRI.ArcGIS.Display.IColor col = rgbColor;
 			sym.Color = col;
-			ESRI.ArcGIS.Display.ISymbol isym = sym as ESRI.ArcGIS.Display.ISymbol;
-			Display.SetSymbol(isym);
+			Display.SetSymbol(sym as ESRI.ArcGIS.Display.ISymbol);
 
 			// The outline and the start marker are drawn inside a single
 			// StartDrawing/FinishDrawing pair, with no screen cache.
@@ -234,10 +233,9 @@ namespace ToolbarProxy
 				fnt.Dispose();
 
 				
-				ESRI.ArcGIS.Display.IRgbColor rgbColor2 = rgbColor as ESRI.ArcGIS.Display.IRgbColor;
 				// This reuses the line's color object. The line symbol already has its own color,
 				// so the label is drawn in black.
-				rgbColor2.Red=rgbColor2.Green=rgbColor2.Blue=0;	//black
+				rgbColor.Red=rgbColor.Green=rgbColor.Blue=0;	//black
 				textSymbol.Color = rgbColor;
 
 				textSymbol.VerticalAlignment = esriTextVerticalAlignment.esriTVACenter;
