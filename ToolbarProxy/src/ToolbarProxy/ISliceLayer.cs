@@ -47,6 +47,6 @@ namespace ToolbarProxy
          /// <summary>
          /// Returns a feature class field read as double, looked up by the given string.
          /// </summary>
-         double getFeatureClassFieldDouble(string value);
+         double getFeatureClassFieldDouble(string FieldName);
     }
 }

@@ -142,15 +142,15 @@ namespace ToolbarProxy
         return false;
       }
 
-      var workspace = ws as IFeatureWorkspace;
-      if (workspace == null) 
+      var fws = ws as IFeatureWorkspace;
+      if (fws == null) 
       {
         Logger.log("Workspace is not a IFeatureWorkspace.");
         return false;
       }
 
       Logger.log("FeatureClassName", featureClassName);
-      var fc = workspace.OpenFeatureClass(featureClassName);
+      var fc = fws.OpenFeatureClass(featureClassName);
       if (fc == null)
       {
         Logger.log("Could not open featureclass.");
@@ -191,15 +191,15 @@ namespace ToolbarProxy
         return null;
       }
 
-      var workspace = ws as IFeatureWorkspace;
-      if (workspace == null)
+      var fws = ws as IFeatureWorkspace;
+      if (fws == null)
       {
         Logger.log("Workspace is not a IFeatureWorkspace.");
         return null;
       }
 
       Logger.log("FeatureClassName", featureClassName);
-      var fc = workspace.OpenFeatureClass(featureClassName);
+      var fc = fws.OpenFeatureClass(featureClassName);
       if (fc == null)
       {
         Logger.log("Could not open featureclass.");

@@ -243,11 +243,11 @@ namespace ToolbarProxy
 
 				ESRI.ArcGIS.Display.ITextPath txtpath = new BezierTextPathClass();
 				
-				ESRI.ArcGIS.Display.ISimpleTextSymbol simpleTextSymbole 
+				ESRI.ArcGIS.Display.ISimpleTextSymbol simpleTextSymbol 
 					= (ESRI.ArcGIS.Display.ISimpleTextSymbol) textSymbol;
-				simpleTextSymbole.TextPath = txtpath;
+				simpleTextSymbol.TextPath = txtpath;
 
-				Display.SetSymbol (simpleTextSymbole as ESRI.ArcGIS.Display.ISymbol);
+				Display.SetSymbol (simpleTextSymbol as ESRI.ArcGIS.Display.ISymbol);
 
 
 				Display.DrawText(textPoint, text);
