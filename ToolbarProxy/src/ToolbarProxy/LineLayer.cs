@@ -241,9 +241,9 @@ namespace ToolbarProxy
       }
 
       if (version < 3)
-        LoadSeismicLayer_1(Stream);
+        LoadSeismicLayerFromPath(Stream);
       else  // version == 3
-        LoadSeismicLayer_2(Stream);
+        LoadSeismicLayerFromConnection(Stream);
 
       // Navigation is re-resolved from the workspace after loading, so a missing feature makes the
       // layer invalid.

@@ -266,7 +266,7 @@ namespace ToolbarProxy
 
 		#region persistence
 		/// <summary>
-		/// The write order here must match LoadSeismicLayer_2 followed by LoadSeismicLayer field
+		/// The write order here must match LoadSeismicLayerFromConnection followed by LoadSeismicLayer field
 		/// for field. Any change needs a new file version in the subclass.
 		/// </summary>
 		public void SaveSeismicLayer(IVariantStream Stream)
@@ -322,10 +322,10 @@ namespace ToolbarProxy
 		/// connection properties. The path is resolved to absolute and always opened as a local
 		/// database workspace.
 		/// </summary>
-		public void LoadSeismicLayer_1(IVariantStream Stream)
+		public void LoadSeismicLayerFromPath(IVariantStream Stream)
 		// Load version 1 or 2
 		{
-			UtilCS.Logger.log("Entered SeismicLayer.LoadSeismicLayer_1()");
+			UtilCS.Logger.log("Entered SeismicLayer.LoadSeismicLayerFromPath()");
 
 			string workspacePath = Stream.Read() as string;
 			workspacePath = UtilCS.Util.convertPathToAbsolutePath(workspacePath);
@@ -336,17 +336,17 @@ namespace ToolbarProxy
 
 			LoadSeismicLayer(Stream);
             
-			UtilCS.Logger.log("Leaving SeismicLayer.LoadSeismicLayer_1()");
+			UtilCS.Logger.log("Leaving SeismicLayer.LoadSeismicLayerFromPath()");
 		}
 
 		/// <summary>
 		/// Reads the layout written by SaveSeismicLayer: the workspace type, then the connection
 		/// properties, then the common members.
 		/// </summary>
-		public void LoadSeismicLayer_2(IVariantStream Stream)
+		public void LoadSeismicLayerFromConnection(IVariantStream Stream)
 		// Load version 2 or 3
 		{
-			UtilCS.Logger.log("Entered SeismicLayer.LoadSeismicLayer_2()");
+			UtilCS.Logger.log("Entered SeismicLayer.LoadSeismicLayerFromConnection()");
 
 			ESRI.ArcGIS.Geodatabase.esriWorkspaceType workspaceType = (ESRI.ArcGIS.Geodatabase.esriWorkspaceType)Stream.Read();
 			IPropertySet2 conn = Stream.Read() as IPropertySet2;
@@ -359,7 +359,7 @@ namespace ToolbarProxy
 
 			LoadSeismicLayer(Stream);
 
-			UtilCS.Logger.log("Leaving SeismicLayer.LoadSeismicLayer_2()");
+			UtilCS.Logger.log("Leaving SeismicLayer.LoadSeismicLayerFromConnection()");
 		}
 
 		

@@ -585,9 +585,9 @@ namespace ToolbarProxy
 
 			// SeismicLayer members:
 			if (fileVersion < 3)
-				LoadSeismicLayer_1(Stream);
+				LoadSeismicLayerFromPath(Stream);
 			else
-				LoadSeismicLayer_2(Stream); 
+				LoadSeismicLayerFromConnection(Stream); 
 
 			// SliceLayer members:
 			aoi = Stream.Read() as ESRI.ArcGIS.Geometry.IEnvelope;
