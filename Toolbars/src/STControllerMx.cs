@@ -216,12 +216,12 @@ namespace Toolbars {
         /// also get an extent redraw. The whole map refreshes only if the Guid differs from the one
         /// that was active on entry; with no active layer the comparison is against -1.
         /// </summary>
-        private void setsActiveLayer(int guid)
+        private void setActiveLayer(int guid)
         {
             Logger.log("setAciveLayer() guid=", guid);
-            int Guid = -1;
+            int activeGuid = -1;
             if (activeLayer != null)
-                Guid = activeLayer.Guid;
+                activeGuid = activeLayer.Guid;
             List<ISeismicLayer> layers = Util.findLayers<ISeismicLayer>();
             foreach (ISeismicLayer layer in layers) {
                 if (layer.Guid == guid) {
@@ -232,7 +232,7 @@ namespace Toolbars {
                     break;
                 }
             }
-            if (guid != Guid)
+            if (guid != activeGuid)
                 redrawMap();
         }
         #endregion active layer
@@ -286,7 +286,7 @@ namespace Toolbars {
         /// </summary>
         public void SliceMovedInViewer(int guid, double position)
         {
-            setsActiveLayer(guid);
+            setActiveLayer(guid);
             SliceLayer layer = ActiveLayer as SliceLayer;
             layer.Position = position;
             SetSliceF(layer.SliceNumber);
@@ -294,7 +294,7 @@ namespace Toolbars {
 
         public void LayerActivatedInViewer(int guid)
         {
-            setsActiveLayer(guid);
+            setActiveLayer(guid);
         }
 
         void blankStatus() {
@@ -355,17 +355,17 @@ namespace Toolbars {
             string url = "";
             if (!FieldUtil.getStringField(f, "URL", ref url))
                 Logger.log("Could not read URL field.");
-            bool isURLHasBlank = string.IsNullOrEmpty(url);
+            bool isURLBlank = string.IsNullOrEmpty(url);
             bool isRasterDirectoryBlank = string.IsNullOrEmpty(rasterDirectoryPath);
             bool isBrickFileBlank = string.IsNullOrEmpty(brickFilePath);
             bool isIndexFileOrSEGYFileBlank = string.IsNullOrEmpty(indexFilePath) || string.IsNullOrEmpty(SEGYFilePath);
             // Being unable to read a field counts the same as a blank field, because each path
             // stays at its empty default.
-            if (isBrickFileBlank && isIndexFileOrSEGYFileBlank && isRasterDirectoryBlank && isURLHasBlank) {
+            if (isBrickFileBlank && isIndexFileOrSEGYFileBlank && isRasterDirectoryBlank && isURLBlank) {
                 Logger.log("BrickFile field is empty as well as IndexFile, and/or RasterDirectory field and/or SEGYFile field.");
                 return false;
             }
-            if (!isURLHasBlank) {
+            if (!isURLBlank) {
                 bool ret = checkURLisOK(url, workspacePath);
                 if (ret) {
                     Logger.log("URL is OK");
@@ -672,12 +672,12 @@ namespace Toolbars {
 
             // The guard above checks for SpMin, but these values are read from SampleMin and
             // SampleMax.
-            int SpMinIdx = fc.FindField("SampleMin");
-            int SpMaxIdx = fc.FindField("SampleMax");
-            double ss = Convert.ToDouble(f.get_Value(SpMinIdx));
-            double ee = Convert.ToDouble(f.get_Value(SpMaxIdx));
-            emin = Math.Max(emin, ss);
-            emax = Math.Min(emax, ee);
+            int sampleMinIdx = fc.FindField("SampleMin");
+            int sampleMaxIdx = fc.FindField("SampleMax");
+            double sampleMin = Convert.ToDouble(f.get_Value(sampleMinIdx));
+            double sampleMax = Convert.ToDouble(f.get_Value(sampleMaxIdx));
+            emin = Math.Max(emin, sampleMin);
+            emax = Math.Min(emax, sampleMax);
 
             IGeometry g = f.Shape;
             int OID = f.OID;
