@@ -110,7 +110,7 @@ namespace Toolbars {
 
         /// <summary>
         /// Expects a slice layer to be active. While dragging in the map, the map redraw is left to
-        /// mouse-up. Slices of ISliceType 2 skip this redraw entirely, but the viewer position is
+        /// mouse-up. Time slices skip this redraw entirely, but the viewer position is
         /// always sent.
         /// </summary>
         public void SliceSelected(double sliceNr)
@@ -118,7 +118,7 @@ namespace Toolbars {
             SliceLayer layer = activeLayer as SliceLayer;
             layer.SliceNumber = sliceNr;
 
-            if(layer.ISliceType!=2 && !isMovingSliceInMap)
+            if(layer.SliceType != SliceLayer.SliceTypeE.TIMESLICE && !isMovingSliceInMap)
                 redrawActive();
 
             double position = layer.Position;
