@@ -131,9 +131,9 @@ namespace Toolbars
                 ToolbarProxy.ISliceLayer sl = firstSlice(grp);
                 if (sl != null)
                 {
-                    // The controller is only updated when it is the STControllerMx variant;
-                    // otherwise the selection changes only the combo box.
-                    STControllerMx controller = STController.Instance as STControllerMx;
+                    // The controller is only updated once it exists; otherwise the selection
+                    // changes only the combo box.
+                    STControllerMx controller = STController.Instance;
                     if (controller != null)
                         controller.ActiveLayer = sl as ToolbarProxy.ISeismicLayer;
                 }
@@ -143,7 +143,7 @@ namespace Toolbars
                 ToolbarProxy.ILineLayer ll = l.Line;
                 if (ll != null)
                 {
-                    STControllerMx controller = STController.Instance as STControllerMx;
+                    STControllerMx controller = STController.Instance;
                     if (controller != null)
                         controller.ActiveLayer = ll as ToolbarProxy.ISeismicLayer;
                 }

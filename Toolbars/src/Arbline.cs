@@ -103,12 +103,9 @@ namespace Toolbars
             Logger.log("Arbline.OnClick()");
             try
             {
-                // If the controller is missing or another type, the cast yields null and the call
-                // throws. That exception is caught below and only traced, so the user sees
-                // nothing.
-                STControllerMx controller = STController.Instance as STControllerMx;
-
-                controller.DisplayArb();
+                // If the controller is missing, the call throws. That exception is caught below and
+                // only traced, so the user sees nothing.
+                STController.Instance.DisplayArb();
             }
             catch (Exception ex)
             {

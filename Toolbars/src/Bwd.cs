@@ -95,15 +95,12 @@ namespace Toolbars
         }
 
         /// <summary>
-        /// There is no try block here, so a controller that is not STControllerMx makes the click
-        /// throw.
+        /// There is no try block here, so a missing controller makes the click throw.
         /// </summary>
         public override void OnClick()
         {
-            STControllerMx controller = STController.Instance as STControllerMx;
-
             // -1 steps one slice backwards.
-            controller.PlaySlice(-1);
+            STController.Instance.PlaySlice(-1);
         }
     }
 }

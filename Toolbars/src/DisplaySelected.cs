@@ -70,9 +70,7 @@ namespace Toolbars
             Logger.log("DisplaySelected.OnClick()");
             try
             {
-                STControllerMx controller = STController.Instance as STControllerMx;
-
-                controller.DisplaySelected();
+                STController.Instance.DisplaySelected();
             }
             catch (Exception ex)
             {
