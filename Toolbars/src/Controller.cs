@@ -517,7 +517,7 @@ namespace Toolbars
                 seismicLayerList.Add(c.ActiveLayer);
             }
 
-            Viewer graphical_3DViewer = new Viewer();
+            Viewer viewer = new Viewer();
             foreach (ISeismicLayer isl in seismicLayerList)
             {
                 // Set actual filter values and cube colorramp properties
@@ -536,7 +536,7 @@ namespace Toolbars
                 {
                     extension.Modified = true;
                     int id = extension.ID;
-                    graphical_3DViewer.colorRampStretchChanged(id, effectiveSampleMin, effectiveSampleMax);
+                    viewer.colorRampStretchChanged(id, effectiveSampleMin, effectiveSampleMax);
                 }
             }
 
