@@ -68,10 +68,9 @@ namespace Toolbars
             Logger.log("Entered ActiveSeismic.removeActiveViewEvents()");
             // Handlers are detached from the map they were attached to, which the document events
             // have already replaced as the focus map.
-            IActiveViewEvents_Event docActEvents = m_activeViewEvents;
-            docActEvents.ContentsChanged -= m_ActiveViewEventsContentsChanged;
-            docActEvents.ItemAdded -= m_ActiveViewEventsItemAdded;
-            docActEvents.ItemDeleted -= m_ActiveViewEventsItemDeleted;
+            m_activeViewEvents.ContentsChanged -= m_ActiveViewEventsContentsChanged;
+            m_activeViewEvents.ItemAdded -= m_ActiveViewEventsItemAdded;
+            m_activeViewEvents.ItemDeleted -= m_ActiveViewEventsItemDeleted;
 
             Logger.log("Leaving ActiveSeismic.removeActiveViewEvents()");
         }

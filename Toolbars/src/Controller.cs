@@ -1015,8 +1015,7 @@ namespace Toolbars
         {
             get 
             {
-                IntPtr p = textBox.Handle;
-                return p.ToInt32();
+                return textBox.Handle.ToInt32();
             }
         }
 

@@ -69,14 +69,12 @@ namespace Toolbars
         {
             // Created by ProgID, so the file geodatabase data source library only has to be
             // registered at run time.
-            IWorkspaceFactory factory = (IWorkspaceFactory)Microsoft.VisualBasic.Interaction.CreateObject("esriDataSourcesGDB.FileGDBWorkspaceFactory");
-            return factory;
+            return (IWorkspaceFactory)Microsoft.VisualBasic.Interaction.CreateObject("esriDataSourcesGDB.FileGDBWorkspaceFactory");
         }
 
         public static IWorkspaceFactory rasterWorkspaceFactory()
         {
-            IWorkspaceFactory factory = (IWorkspaceFactory)Microsoft.VisualBasic.Interaction.CreateObject("esriDataSourcesRaster.RasterWorkspaceFactory");
-            return factory;
+            return (IWorkspaceFactory)Microsoft.VisualBasic.Interaction.CreateObject("esriDataSourcesRaster.RasterWorkspaceFactory");
         }
 
         /// <summary>
@@ -105,8 +103,7 @@ namespace Toolbars
             }
             // GetFeature throws rather than returning null when the OID does not exist, so callers
             // must be ready for an exception here as well.
-            IFeature f = fc.GetFeature(sl.OID);
-            return f;
+            return fc.GetFeature(sl.OID);
         }
 
         /// <summary>
@@ -119,8 +116,7 @@ namespace Toolbars
             {
                 for (int i = 0; i < extensions.ExtensionCount; i++)
                 {
-                    ToolbarProxy.ILayerIdentificationExtClass t;
-                    t = extensions.get_Extension(i) as ToolbarProxy.ILayerIdentificationExtClass;
+                    ToolbarProxy.ILayerIdentificationExtClass t = extensions.get_Extension(i) as ToolbarProxy.ILayerIdentificationExtClass;
                     if (t != null)
                         t.Modified = true;
                 }//for
@@ -137,8 +133,7 @@ namespace Toolbars
             {
                 for (int i = 0; i < extensions.ExtensionCount; i++)
                 {
-                    ToolbarProxy.ILayerIdentificationExtClass t;
-                    t = extensions.get_Extension(i) as ToolbarProxy.ILayerIdentificationExtClass;
+                    ToolbarProxy.ILayerIdentificationExtClass t = extensions.get_Extension(i) as ToolbarProxy.ILayerIdentificationExtClass;
                     if (t != null)
                         return t;
                 }//for
@@ -369,7 +364,6 @@ namespace Toolbars
             try
             {
                 IGeometryCollection geomCollection = (IGeometryCollection)g;
-                int geomCount = geomCollection.GeometryCount;
                 // Reads the fifth part of the cube shape; the cast throws when the shape is not a
                 // collection, and that is caught below.
                 IPointCollection points = (IPointCollection)geomCollection.get_Geometry(4);

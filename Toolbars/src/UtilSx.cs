@@ -9,7 +9,6 @@ namespace Toolbars
         {
             // Works only when the host document is a scene document; the cast throws in ArcMap.
             IScene scene = ((ISxDocument)UtilCS.Util.appRef().Document).Scene;
-            double exag = scene.ExaggerationFactor;
             return scene.SceneGraph.ActiveViewer.Camera;
         }
     }

@@ -46,7 +46,6 @@ namespace Toolbars
         {
             List<ILayer> path = new List<ILayer>();
             IMap map = UtilCS.Util.map();
-            List<ILayer> layers = new List<ILayer>();
             int layerCount = map.LayerCount;
             for (int i = 0; i < layerCount; ++i)
             {
