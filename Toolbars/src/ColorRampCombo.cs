@@ -234,10 +234,10 @@ namespace Toolbars
                 return;
             }
 
-            MyBitmap check = combo.Items[e.Index] as MyBitmap;
+            MyBitmap item = combo.Items[e.Index] as MyBitmap;
 
             Point cPoint = new Point(e.Bounds.Left + 3, e.Bounds.Top + 5);
-            String label = check.ToString();
+            String label = item.ToString();
             // Creates a font and brush on every draw and disposes them once the label is drawn.
             System.Drawing.Font fFont = new System.Drawing.Font("TimesNewRoman", 8);
             SolidBrush sBrush = new SolidBrush(System.Drawing.Color.Black);
@@ -247,7 +247,7 @@ namespace Toolbars
             sBrush.Dispose();
 
             Point bPoint = new Point(e.Bounds.Left + 3, e.Bounds.Top + 19);
-            e.Graphics.DrawImage(check.bitmap_, bPoint);
+            e.Graphics.DrawImage(item.bitmap_, bPoint);
         }
         /// <summary>
         /// Occurs when this command is created

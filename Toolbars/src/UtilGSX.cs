@@ -384,9 +384,9 @@ namespace Toolbars
                     }
                 }
             }
-            catch (System.Exception e2)
+            catch (System.Exception e)
             {
-                UtilCS.Logger.log("geometry is not point collection:", e2.Message);
+                UtilCS.Logger.log("geometry is not point collection:", e.Message);
             }
 
             UtilCS.Logger.log("get envelope");
