@@ -319,19 +319,19 @@ namespace Toolbars
         {
             if (is_checked)
             {
-                double seismicSampleMin = Convert.ToDouble(minAmplitude_.Text);
-                double seismicSampleMax = Convert.ToDouble(maxAmplitude_.Text);
+                double amin = Convert.ToDouble(minAmplitude_.Text);
+                double amax = Convert.ToDouble(maxAmplitude_.Text);
 
                 // Collapse the current range to the smaller magnitude so the new symmetric range
                 // stays inside what was shown, for example -20..50 becomes -20..20.
-                double abs = Math.Min(Math.Abs(seismicSampleMin),
-                                      Math.Abs(seismicSampleMax));
-                seismicSampleMin = -abs;
-                seismicSampleMax = abs;
+                double abs = Math.Min(Math.Abs(amin),
+                                      Math.Abs(amax));
+                amin = -abs;
+                amax = abs;
 
-                string s = string.Format("{0:00.0}", seismicSampleMin);
+                string s = string.Format("{0:00.0}", amin);
                 minAmplitude_.Text = s;
-                string t = string.Format("{0:00.0}", seismicSampleMax);
+                string t = string.Format("{0:00.0}", amax);
                 maxAmplitude_.Text = t;
 
                 // The layer's ZeroCenterColorRamp may still be false at this point, so force the
