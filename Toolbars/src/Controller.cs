@@ -76,8 +76,7 @@ namespace Toolbars
                 Logger.log("Typed in invalid min, reverting to old min");
                 // The "00.0" format pads to at least two integer digits, so 5 shows as "05.0" and
                 // -3 as "-03.0".
-                string s = string.Format("{0:00.0}", oldMin_);
-                minAmplitude_.Text = s;
+                minAmplitude_.Text = string.Format("{0:00.0}", oldMin_);
                 return;
             }
 
@@ -102,8 +101,7 @@ namespace Toolbars
                 if (new_min < -abs)
                 {
                     new_min = -abs;
-                    string s = string.Format("{0:00.0}", new_min);
-                    minAmplitude_.Text = s;
+                    minAmplitude_.Text = string.Format("{0:00.0}", new_min);
                 }
 
                 // If new_min > 0, this is invalid because we must-zero center.
@@ -111,15 +109,13 @@ namespace Toolbars
                 if (new_min > 0.0)
                 {
                     Logger.log("Typed in min > 0.0, reverting to old min");
-                    string s = string.Format("{0:00.0}", oldMin_);
-                    minAmplitude_.Text = s;
+                    minAmplitude_.Text = string.Format("{0:00.0}", oldMin_);
                     return;
                 }
 
                 // Update the other text box so the ColorRamp is symetric with regard to zero.
                 max = (-1.0) * new_min;
-                string o = string.Format("{0:00.0}", max);
-                maxAmplitude_.Text = o;
+                maxAmplitude_.Text = string.Format("{0:00.0}", max);
             }
             else
             {
@@ -127,8 +123,7 @@ namespace Toolbars
                 // seismic file to make sure they aren't exceeded.
                 if (new_min < seismicSampleMin)
                 {
-                    string s = string.Format("{0:00.0}", seismicSampleMin);
-                    minAmplitude_.Text = s;
+                    minAmplitude_.Text = string.Format("{0:00.0}", seismicSampleMin);
                 }
             }
 
@@ -189,8 +184,7 @@ namespace Toolbars
             if (!valid || min > test)
             {
                 Logger.log("Typed in invalid max, reverting to old max");
-                string s = string.Format("{0:00.0}", oldMax_);
-                maxAmplitude_.Text = s;
+                maxAmplitude_.Text = string.Format("{0:00.0}", oldMax_);
                 return;
             }
 
@@ -215,8 +209,7 @@ namespace Toolbars
                 if (new_max > abs)
                 {
                     new_max = abs;
-                    string s = string.Format("{0:00.0}", new_max);
-                    maxAmplitude_.Text = s;
+                    maxAmplitude_.Text = string.Format("{0:00.0}", new_max);
                 }
 
                 // If new_max < 0, this is invalid because we must-zero center.
@@ -224,15 +217,13 @@ namespace Toolbars
                 if (new_max < 0.0)
                 {
                     Logger.log("Typed in max < 0.0, reverting to old max");
-                    string s = string.Format("{0:00.0}", oldMax_);
-                    maxAmplitude_.Text = s;
+                    maxAmplitude_.Text = string.Format("{0:00.0}", oldMax_);
                     return;
                 }
 
                 // Update the other text box so the ColorRamp is symetric with regard to zero.
                 amin = (-1.0) * new_max;
-                string o = string.Format("{0:00.0}", amin);
-                minAmplitude_.Text = o;
+                minAmplitude_.Text = string.Format("{0:00.0}", amin);
             }
             else
             {
@@ -240,8 +231,7 @@ namespace Toolbars
                 // seismic file to make sure they aren't exceeded.
                 if (new_max > seismicSampleMax)
                 {
-                    string s = string.Format("{0:00.0}", seismicSampleMax);
-                    maxAmplitude_.Text = s;
+                    maxAmplitude_.Text = string.Format("{0:00.0}", seismicSampleMax);
                 }
             }
 
@@ -329,10 +319,8 @@ namespace Toolbars
                 amin = -abs;
                 amax = abs;
 
-                string s = string.Format("{0:00.0}", amin);
-                minAmplitude_.Text = s;
-                string t = string.Format("{0:00.0}", amax);
-                maxAmplitude_.Text = t;
+                minAmplitude_.Text = string.Format("{0:00.0}", amin);
+                maxAmplitude_.Text = string.Format("{0:00.0}", amax);
 
                 // The layer's ZeroCenterColorRamp may still be false at this point, so force the
                 // zero-centred slider mapping for this one update.
@@ -417,10 +405,8 @@ namespace Toolbars
                 new_max = sampleMin + nmax * (sampleMax - sampleMin);
             }
 
-            string sMin = string.Format("{0:00.0}", new_min);
-            minAmplitude_.Text = sMin;
-            string sMax = string.Format("{0:00.0}", new_max);
-            maxAmplitude_.Text = sMax;
+            minAmplitude_.Text = string.Format("{0:00.0}", new_min);
+            maxAmplitude_.Text = string.Format("{0:00.0}", new_max);
 
             updateActiveLayerFromGui();
 
@@ -566,10 +552,8 @@ namespace Toolbars
             int defaultColorMapIndex = ColorRamps.getColorRampIndexFromName(colorRamp);
             ColorRamps.setActiveColorRamp(defaultColorMapIndex); // This is hack because must differentiate ToolbarProxy from Mx.
 
-            string s = string.Format("{0:00.0}", effectiveSampleMin);
-            minAmplitude_.Text = s;
-            string t = string.Format("{0:00.0}", effectiveSampleMax);
-            maxAmplitude_.Text = t;
+            minAmplitude_.Text = string.Format("{0:00.0}", effectiveSampleMin);
+            maxAmplitude_.Text = string.Format("{0:00.0}", effectiveSampleMax);
             rangeSlider_.ColorMap = colorRamp;
             rangeSlider_.Reverse = sl.ReverseColorRamp;
             // Runs after the boxes are filled, because the slider positions are computed from
@@ -1027,8 +1011,7 @@ namespace Toolbars
 
         public void setValue(double value)
         {
-            string s = string.Format("{0:00.0}", value);
-            setText(s);
+            setText(string.Format("{0:00.0}", value));
         }
 
         public string getText()
