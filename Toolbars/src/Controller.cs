@@ -951,7 +951,7 @@ namespace Toolbars
             textBox.BackColor = System.Drawing.SystemColors.Control;
             try
             {
-                string bitmapResourceName = "ActiveSeismic" + ".bmp";
+                string bitmapResourceName = "ActiveSeismic.bmp";
                 m_bitmap = new Bitmap(GetType(), bitmapResourceName);
             }
             catch (Exception ex)

@@ -24,7 +24,7 @@ namespace Toolbars
             {
                 ILayer layer = l.get_Layer(i);
                 path.Add(layer);
-                if (layer as ICompositeLayer != null)
+                if (layer is ICompositeLayer)
                 {
                     visitBelowGroup(ref path, func);
                 }
@@ -51,7 +51,7 @@ namespace Toolbars
             {
                 ILayer layer = map.get_Layer(i);
                 path.Add(layer);
-                if (layer as ICompositeLayer != null)
+                if (layer is ICompositeLayer)
                 {
                     visitBelowGroup(ref path, func);
                 }
