@@ -68,10 +68,10 @@ namespace Toolbars
 
             // If typed in number is not double or is bigger than max,
             // or the max box holds no number, revert to previous min
-            double test;
-            bool valid = double.TryParse(tb.Text, out test);
+            double typed;
+            bool valid = double.TryParse(tb.Text, out typed);
             if (!double.TryParse(maxAmplitude_.Text, out max)) valid = false;
-            if (!valid || test > max)
+            if (!valid || typed > max)
             {
                 Logger.log("Typed in invalid min, reverting to old min");
                 // The "00.0" format pads to at least two integer digits, so 5 shows as "05.0" and
@@ -80,7 +80,7 @@ namespace Toolbars
                 return;
             }
 
-            new_min = test;
+            new_min = typed;
 
             // Get actual sample range from the active seismic file.
             abs = 0.0; // min abs of seismicSampleMin and seismicSampleMax
@@ -178,17 +178,17 @@ namespace Toolbars
 
             // If typed in number is not double or is less than min,
             // or the min box holds no number, revert to previous max
-            double test;
-            bool valid = double.TryParse(tb.Text, out test);
+            double typed;
+            bool valid = double.TryParse(tb.Text, out typed);
             if (!double.TryParse(minAmplitude_.Text, out min)) valid = false;
-            if (!valid || min > test)
+            if (!valid || min > typed)
             {
                 Logger.log("Typed in invalid max, reverting to old max");
                 maxAmplitude_.Text = string.Format("{0:00.0}", oldMax_);
                 return;
             }
 
-            new_max = test;
+            new_max = typed;
 
             // Get actual sample range from the active seismic file.
             abs = 0.0;
