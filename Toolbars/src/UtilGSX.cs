@@ -446,10 +446,10 @@ namespace Toolbars
                         layers.Add(layer);
                         return;
                     }
-                    ICompositeLayer l = layer as ICompositeLayer;
-                    if (l != null)
+                    ICompositeLayer subgroup = layer as ICompositeLayer;
+                    if (subgroup != null)
                     {
-                        findPathBelowGroup(l, sl, ref layers);
+                        findPathBelowGroup(subgroup, sl, ref layers);
                         if ( layers.Count > 0 )
                         {
                             layers.Add(layer);
